@@ -25,7 +25,7 @@ public class AthletLandDirt : MonoBehaviour {
 	}
 
 	void Update() {
-		if(dirtPS.isPlaying == true && athlete.groundStatus != Athlete.GroundStatus.InAir && athlete.groundStatus != Athlete.GroundStatus.Semi) { //Why semi is there is unclear
+		if(dirtPS.isPlaying == true && athlete.groundStatus != Athlete.GroundStatus.InAir && athlete.groundStatus != Athlete.GroundStatus.Hanging) { // No skid while held up off the ground
 			if(skidAudio.isPlaying == false) {
 				skidAudio.Play();
 				// Starts silent so the ramp below fades in from zero.

@@ -193,7 +193,7 @@ public class AthleteAnimator : MonoBehaviour
         // Reset so the next OnGunShot ends the start pose instead of firing the leg gun.
         firtShotFired = false;
 
-        if (startPose == EventRules.StartPose.StartBlock)
+        if (startPose == EventRules.StartPose.Running)
         {
             currentStartAnimationType = StartAnimationType.startBlock;
             playerAnimation.Play(startBlockIdle);

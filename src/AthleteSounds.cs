@@ -18,7 +18,7 @@ public class AthleteSounds : MonoBehaviour
 	{
 		// Footstep events play a sound only when the athlete is grounded and the body is
 		// physics-driven.
-		if (athlete.groundStatus == Athlete.GroundStatus.Grounded && !athlete.body.isKinematic)
+		if (athlete.groundStatus == Athlete.GroundStatus.OnGround && !athlete.body.isKinematic)
 	    {
 			AudioHub.instance.Play("footsteps");
 	    }

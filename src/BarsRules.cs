@@ -113,7 +113,7 @@ public class BarsRules : EventRules
             if (landedTimer > 0.5f)
             {
                 hasLandedForResult = false;
-                if (!TryEvaluateQualification(score))
+                if (!TryEvaluateQualification(score, true))
                 {
                     Fail(true);
                 }

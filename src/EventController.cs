@@ -5,6 +5,7 @@ using UnityEngine.Analytics;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using TMPro;
+using DalteRia;
 
 /// <summary>
 /// Singleton controller for one event scene: owns intro, weapon choice, start signal, pause,

@@ -1,6 +1,7 @@
 using TMPro;
 using UnityEngine;
 using NorreTo;
+using DalteRia;
 
 /// <summary>
 /// Map icon for one championship event, showing up to three medals and a cleared marker.

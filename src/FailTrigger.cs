@@ -20,7 +20,7 @@ public class FailTrigger : MonoBehaviour
             // failed when the death is handled.
             EventController.instance.ForceFail();
             if (explodeAthlete)
-                EventController.instance.KillAthlete(athleteScript, transform);
+                EventController.instance.KillAthlete(athleteScript, transform, 1f);
             else
                 athleteScript.FallDown(true);
             // Without dontDestroy the trigger is removed, so it fires at most once.

@@ -55,7 +55,7 @@ public class GameController : SingletonOverScenes<GameController>
                 GoToMap();
                 return;
             }
-            EventController.introMode = showTutorial ? EventController.IntroMode.HideStaticIntro : EventController.IntroMode.Distance;
+            EventController.introMode = showTutorial ? EventController.IntroMode.Tutorial : EventController.IntroMode.GenericPanning;
             var currentEvent = championship.events[currentEventIndex];
             var currentEventName = currentEvent.eventName;
             // With no scene mapped to the event name, nothing loads and the index stays advanced.

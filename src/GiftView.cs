@@ -109,7 +109,7 @@ public class GiftView : MonoBehaviour {
 		giftButton.gameObject.SetActive(true);
 		giftButton.Activate(0f);
 		exitButton.Activate(0f);
-		scrapCounter.text = Saving.GetValue("b", 0).ToString();
+		scrapCounter.text = Saving.GetValue<int>("b", 0).ToString();
 
 		transform.localPosition = Vector3.zero;
 		// Starts the scene 33 units below and slides it up; CloseButton slides back to the same
@@ -153,7 +153,7 @@ public class GiftView : MonoBehaviour {
 		// Disables the box collider so a second tap cannot buy twice while opening.
 		giftButton.GetComponent<Collider>().enabled = false;
 
-		int amount = Saving.GetValue("b", 0);	
+		int amount = Saving.GetValue<int>("b", 0);	
 
 		// Callers must check the balance first; the buy button is expected to be shown only with
 		// enough scraps.
@@ -175,7 +175,7 @@ public class GiftView : MonoBehaviour {
 		var equippedEquipments = new List<EquipmentData> ();
 
 		// A positive "l" value removes guns from the gift pool.
-		int blues = Saving.GetValue ("l", 0);
+		int blues = Saving.GetValue<int> ("l", 0);
 
 		foreach (var equipment in equipments) {
 
@@ -218,7 +218,7 @@ public class GiftView : MonoBehaviour {
 			// ratioRepeat is the share of owned items in the pool, e.g. 6 owned of 20 gives 0.3.
 			float ratioRepeat = (float)repeats / (float)total;
 			
-			int repeatInARow = Saving.GetValue ("m", 0);
+			int repeatInARow = Saving.GetValue<int> ("m", 0);
 			
 			// If we will allow to give a repeat, check how many times it was in a
 			// row
@@ -258,7 +258,7 @@ public class GiftView : MonoBehaviour {
 		if (!repeated) {
 			if (isConsumable) {
 				// increment amount
-				int amount = Saving.GetValue ("u" + result.saveId, 0);
+				int amount = Saving.GetValue<int> ("u" + result.saveId, 0);
 				amount++;
 				Saving.data.AddValue ("u" + result.saveId, amount);
 
@@ -385,7 +385,7 @@ public class GiftView : MonoBehaviour {
 		}
 
 		if ( !duplicate ){
-			if (Saving.GetValue ("b", 0) >= GIFT_COST) {
+			if (Saving.GetValue<int> ("b", 0) >= GIFT_COST) {
 				payAgainButton.GetComponent<Collider>().enabled = true;
 				payAgainButton.Activate(1f);
 				submitButtonReadyTime = Time.time + 1f;
@@ -398,7 +398,7 @@ public class GiftView : MonoBehaviour {
 
 	public bool ShouldShowAds(){
 		// The "e40" key counts ad views; exactly 2 disables the ad retry.
-		var numberOfViews = Saving.GetValue ("e" + 40, 0);
+		var numberOfViews = Saving.GetValue<int> ("e" + 40, 0);
 		if (numberOfViews == 2)
 			return false;
 		return ShowHeyZap.IsIncentivizedAvailable ();

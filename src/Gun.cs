@@ -2,21 +2,6 @@ using UnityEngine;
 using System;
 
 /// <summary>
-/// Pairs a cached component with the blueprint it came from and its index.
-/// </summary>
-public class ObjectCache {
-	public Component componentInstance;
-	public CacheBlueprint blueprint;
-	public int index;
-
-	public ObjectCache (Component componentInstance, CacheBlueprint blueprint, int index) {
-		this.componentInstance = componentInstance;
-		this.blueprint = blueprint;
-		this.index = index;
-	}
-}
-
-/// <summary>
 /// Fires bullets with optional ammo, automatic repeat, auto-aim on a sphere-cast target, muzzle
 /// effects and looping audio.
 /// </summary>

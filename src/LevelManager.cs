@@ -130,13 +130,13 @@ public class LevelManager : MonoBehaviour {
         hasStarted = true;
 
        
-        medals = Saving.GetValue(SaveIDs.MEDALS, 0);
+        medals = Saving.GetValue<int>(SaveIDs.MEDALS, 0);
         GetCurrentLevel(medals);
         // currentLevelUp starts at the saved level and is raised once per window, so it trails
         // level while windows are queued.
         currentLevelUp = level;
 
-        int uncounted = Saving.GetValue(SaveIDs.MEDALS_UNCOUNTED, 0);
+        int uncounted = Saving.GetValue<int>(SaveIDs.MEDALS_UNCOUNTED, 0);
         targetMedalCount = medals + uncounted;
 
         levelsCounter.text = level.ToString();

@@ -144,7 +144,7 @@ public class MapController : SingletonMonoBehaviour<MapController>
             int i = 1;
             foreach (Gun u in freeTryWeapons)
             {
-                Saving.data.AddValue("n" + u.name.GetHashCode(), i);
+                Saving.data.AddValue("n" + System.Array.Find(WeaponManager.instance.weapons, w => w.weaponResource == u.name).equipmentSaveId, i);
             }
             Saving.Save();
         }

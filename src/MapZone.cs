@@ -69,7 +69,7 @@ public class MapZone : MonoBehaviour
         if (isLocked)
         {
             // A None condition means the zone never needs unlocking.
-            if (unlockCondition == LevelManager.Reward.Type.None || SingletonMonoBehaviour<MapController>.instance.levelManager.IsRewardUnlocked(unlockCondition))
+            if (unlockCondition == LevelManager.Reward.Type.none || SingletonMonoBehaviour<MapController>.instance.levelManager.IsRewardUnlocked(unlockCondition))
             {
                 lockNotification.SetState(false, false);
                 isLocked = false;
@@ -93,7 +93,7 @@ public class MapZone : MonoBehaviour
         // Init subscribes each call, so calling it twice would fire OnSelected twice per click.
         button.OnButton += HandleButtonDelegate;
 
-        if (unlockCondition == LevelManager.Reward.Type.None || SingletonMonoBehaviour<MapController>.instance.levelManager.IsRewardUnlocked(unlockCondition))
+        if (unlockCondition == LevelManager.Reward.Type.none || SingletonMonoBehaviour<MapController>.instance.levelManager.IsRewardUnlocked(unlockCondition))
         {
             lockNotification.SetState(false, false);
             isLocked = false;
@@ -105,7 +105,7 @@ public class MapZone : MonoBehaviour
             levelConditionText.text = "Lv. " + SingletonMonoBehaviour<MapController>.instance.levelManager.GetRewardUnlockLevel(unlockCondition);
         }
 
-        if (unlockProCondition != LevelManager.Reward.Type.None)
+        if (unlockProCondition != LevelManager.Reward.Type.none)
         {
             if (SingletonMonoBehaviour<MapController>.instance.levelManager.IsRewardUnlocked(unlockProCondition))
             {

@@ -39,7 +39,7 @@ public class SceneTransitioner : SingletonMonoBehaviour<SceneTransitioner>
     {
         transitionsSinceLastAd++;
         // Saved equipment 40 with value 2 turns ads off for every transition.
-        if (Saving.GetValue(SaveIDs.EQUIPMENT_ID + 40, 0) == 2)
+        if (Saving.GetValue<int>(SaveIDs.EQUIPMENT_ID + 40, 0) == 2)
         {
             showAd = false;
         }

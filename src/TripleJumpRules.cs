@@ -267,7 +267,7 @@ using UnityEngine;
          // camera zoom are restored.
          if (jumpStepActive && Time.realtimeSinceStartup > jumpStepFailTime)
          {
-             if(!TryEvaluateQualification(jumpLength))
+             if(!TryEvaluateQualification(jumpLength, true))
              {
                  Fail();
              }
@@ -298,7 +298,7 @@ using UnityEngine;
                      onGroundButNotStopped = false;
                      nextObstacleIndicator.RemoveAndDisable();
  
-                     if (!TryEvaluateQualification(jumpLength))
+                     if (!TryEvaluateQualification(jumpLength, true))
                      {
                          Success(false);
                      }

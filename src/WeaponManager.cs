@@ -55,13 +55,13 @@ public class WeaponManager : SingletonOverScenes<WeaponManager>
             {
                 // A weapon that isn't always reloaded counts as loaded only while it has free
                 // tries saved.
-                int weaponTries = Saving.GetValue(SaveIDs.WEAPON_FREE_TRIES_ID + weaponID, 0);
+                int weaponTries = Saving.GetValue<int>(SaveIDs.WEAPON_FREE_TRIES_ID + weaponID, 0);
                 data.isLoaded = weaponTries > 0;
                 data.reloadedByFreeTry = false;
             }
 
             // A weapon with no saved level defaults to level 1.
-            data.level = Saving.GetValue(SaveIDs.WEAPON_LEVEL_ID + weaponID, 1);
+            data.level = Saving.GetValue<int>(SaveIDs.WEAPON_LEVEL_ID + weaponID, 1);
         }
     }
 }

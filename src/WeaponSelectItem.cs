@@ -58,7 +58,7 @@ public class WeaponSelectItem : SliderMenuItem
 		EquipmentData equipData = WeaponSelector.instance.equipmentManager.GetItemFromCategory(blueprint.equipmentSaveId, EquipmentData.Category.Gun);
         
 		// Non-IAP guns are always unlocked; IAP guns need a status other than Locked.
-		blueprint.isUnlocked = !blueprint.isIAP || equipData.activeStatus != EquipmentData.Status.Locked;
+		blueprint.isUnlocked = !blueprint.isIAP || equipData.activeStatus != EquipmentData.LOCKED;
 
 
 		// Sets blueprint before delegating, because SetLoadedVisual inside reads it.
@@ -83,7 +83,7 @@ public class WeaponSelectItem : SliderMenuItem
 			{
 				// Count read from the save key "u" plus saveId, defaulting to 0; zero or less
 				// shows as locked.
-				int count = Saving.GetValue ("u" + this.equipmentData.saveId, 0);
+				int count = Saving.GetValue<int> ("u" + this.equipmentData.saveId, 0);
 				lockedNotification.SetState (count <= 0, false);
 				weaponRenderer.material = count > 0 ? stdWeaponMaterail : lockedWeaponMaterail;
 				consumableCounter.gameObject.SetActive(count > 0);

@@ -3,6 +3,7 @@ using UnityEngine.Analytics;
 using NorreTo;
 using TMPro;
 using System.Collections.Generic;
+using DalteRia;
 
 /// <summary>
 /// Screen where the player picks a weapon and loads it by scrap, rewarded video or purchase; only
