@@ -12,10 +12,11 @@ public static class Scenes
         if (SceneManager.Exists("intro"))
             return;
         SceneManager.Register("intro", IntroScene.Build);
-        SceneManager.Register("menu", () => { });
-        SceneManager.Register("map", () => { });
+        SceneManager.Register("menu", MenuScene.Build);
+        SceneManager.Register("map", MapScene.Build);
         foreach (string name in EventScenes)
-            SceneManager.Register(name, () => { });
+            SceneManager.Register(name, () => EventScene.Build(name));
+        Prefabs.RegisterAll();
     }
 
     // A new object under parent with the given local position.
