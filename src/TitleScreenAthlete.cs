@@ -58,7 +58,7 @@ public class TitleScreenAthlete : Athlete
     }
 
     protected override void OnGunFired(Bullet bullet) {
-        OnGunShot();
+        if (OnGunShot != null) OnGunShot();
     }
 
     protected override void MovementUpdate()
