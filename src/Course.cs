@@ -47,12 +47,14 @@ public class Course : MonoBehaviour
     }
 
     /// <summary>
-    /// Daily challenges have no pro version, so they always use the normal key.
+    /// Daily challenges have no pro version, so they always use the normal key. Outside a championship (an event
+    /// scene played on its own) the championship id is empty.
     /// </summary>
     static string CurrentKey(bool attempts)
     {
         var gc = SingletonOverScenes<GameController>.instance;
-        return Key(attempts, gc.championship.id, gc.GetCurrentEventIndex(), gc.proMode && !gc.championship.isDailyChallenge);
+        Championship c = gc.championship;
+        return Key(attempts, c != null ? c.id : "", gc.GetCurrentEventIndex(), gc.proMode && c != null && !c.isDailyChallenge);
     }
 
     public static int LoadMedalOrAttemptsForEvent(string championshipId, int eventIndex, bool attempts = false, bool reverse = false)

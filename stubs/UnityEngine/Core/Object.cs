@@ -16,10 +16,17 @@ namespace UnityEngine
         string objectName = "";
         internal bool destroyed;
 
+        // A component shares its GameObject's name, as in Unity.
         public string name
         {
-            get { return objectName; }
-            set { objectName = value; }
+            get { return this is Component c && c.gameObjectInternal != null ? c.gameObjectInternal.name : objectName; }
+            set
+            {
+                if (this is Component c && c.gameObjectInternal != null)
+                    c.gameObjectInternal.name = value;
+                else
+                    objectName = value;
+            }
         }
 
         public HideFlags hideFlags { get; set; }

@@ -214,7 +214,7 @@ namespace UnityEngine
             return hits.OrderBy(h => h.distance).ToList();
         }
 
-        // Slab test; a ray starting inside the box does not hit it.
+        // Slab test; a ray starting inside the box or on its surface does not hit it.
         static bool RayBox(Vector3 o, Vector3 d, Bounds b, out float t, out Vector3 n)
         {
             float near = float.NegativeInfinity, far = float.PositiveInfinity;
@@ -246,7 +246,7 @@ namespace UnityEngine
                 if (near > far)
                     return false;
             }
-            if (axis < 0 || near < 0f)
+            if (axis < 0 || near <= 0f)
                 return false;
             t = near;
             n[axis] = -Mathf.Sign(d[axis]);
