@@ -53,18 +53,18 @@ public class GamePlayer
                 Engine.Run(Number(w[1]));
                 break;
             case "tap":
-                Down(w[1]);
+                Down(Name(w, 1, w.Length));
                 Engine.Frame();
                 Up();
                 break;
             case "down":
-                Down(w[1]);
+                Down(Name(w, 1, w.Length));
                 break;
             case "up":
                 Up();
                 break;
             case "drag":
-                Drag(w[1], Number(w[2]), Number(w[3]));
+                Drag(Name(w, 1, w.Length - 2), Number(w[w.Length - 2]), Number(w[w.Length - 1]));
                 break;
             case "pinch":
                 Pinch(Number(w[1]));
@@ -98,6 +98,12 @@ public class GamePlayer
                 output.WriteLine("? unknown command " + w[0]);
                 break;
         }
+    }
+
+    // An object's name may hold spaces ("0.1 Rome"): the words from first up to (not including) end.
+    static string Name(string[] w, int first, int end)
+    {
+        return string.Join(" ", w, first, end - first);
     }
 
     static float Number(string s)
@@ -190,7 +196,7 @@ public class GamePlayer
         {
             string text = null;
             if (c is TMPro.TMP_Text tmp && tmp.enabled)
-                text = tmp.text;
+                text = tmp.GetParsedText();
             else if (c is UnityEngine.UI.Text ui && ui.enabled)
                 text = ui.text;
             else if (c is TextMesh mesh)

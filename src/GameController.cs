@@ -50,7 +50,7 @@ public class GameController : SingletonOverScenes<GameController>
         if (currentEventIndex < championship.events.Length)
         {
             // A daily challenge event with a stored value of -1 ends the run and goes to the map.
-            if (championship.isDailyChallenge && Course.LoadMedalOrAttemptsForEvent(championship.id, currentEventIndex) == -1)
+            if (championship.isDailyChallenge && Course.LoadMedalOrAttemptsForEvent(championship.id, currentEventIndex, true) == -1)
             {
                 GoToMap();
                 return;

@@ -687,7 +687,20 @@ public static class EventScene
         athlete.boostParticles = Scenes.Make<ParticleSystem>("BoostParticles", t);
         athlete.gunSmokeParticles = Scenes.Make<ParticleSystem>("GunSmoke", athlete.feet[0]);
         athlete.hitSmokeParticles = Scenes.Make<ParticleSystem>("HitSmoke", t);
-        athlete.bodyVisualObjects = new[] { Art("BodyArt", t, 0f, 1f).gameObject };
+        AthleteOutfitAppearance outfit = root.AddComponent<AthleteOutfitAppearance>();
+        outfit.athleteOutfitData = Resources.Load<AthleteOutfitsScriptableObject>("AthleteShirtsData");
+        outfit.shirtObject = Art("Shirt", t, 0f, 1.3f).gameObject;
+        outfit.pantsObject = Art("Pants", t, 0f, 0.7f).gameObject;
+        outfit.bodyInstanceGroup = Scenes.Make("Attachments", t).transform;
+        outfit.attachments = new System.Collections.Generic.List<GameObject>();
+        athlete.bodyVisualObjects = new[] { outfit.shirtObject, outfit.pantsObject };
+        LoadAthleteHeadAppearance face = root.AddComponent<LoadAthleteHeadAppearance>();
+        face.skinRenderer = Art("Skin", t, 0f, 1.6f);
+        face.headInstanceGroup = Scenes.Make("Head", t, new Vector3(0f, 1.8f, 0f)).transform;
+        AthleteAppearance appearance = root.AddComponent<AthleteAppearance>();
+        appearance.autoLoad = true;
+        appearance.athleteOutfitAppearance = outfit;
+        appearance.loadAthleteHeadAppearance = face;
 
         // Ragdoll bones: kinematic bodies with joints until the athlete goes limp or falls apart.
         Transform bones = Scenes.Make("Ragdoll", t).transform;
@@ -871,12 +884,12 @@ public static class EventScene
     static GameObject WeaponSelectItemPrefab()
     {
         WeaponSelectItem item = Ui("WeaponSelectItem", null).AddComponent<WeaponSelectItem>();
-        // The click presses the item under the finger: the prefab's own OnPressed, which Unity remaps in each copy.
-        Clickable<AnimatedButton>(item.gameObject, new Vector3(4f, 3f, 0.2f), null, () =>
-        {
-            if (TouchControls.instance.Raycast(Input.mousePosition, out RaycastHit hit) && hit.collider.GetComponent<WeaponSelectItem>())
-                hit.collider.GetComponent<WeaponSelectItem>().OnPressed();
-        }).usePositionOffsetForPush = false;
+        AnimatedButton button = Clickable<AnimatedButton>(item.gameObject, new Vector3(4f, 3f, 0.2f), null, null);
+        button.usePositionOffsetForPush = false;
+        InspectorCall press = item.gameObject.AddComponent<InspectorCall>();
+        press.target = item;
+        press.method = "OnPressed";
+        button.trigger = press;
         item.iconHolder = Ui("IconHolder", item.transform);
         item.weaponArtGroup = Ui("WeaponArt", item.iconHolder.transform).transform;
         item.lockedWeaponMaterail = Material();
@@ -913,12 +926,14 @@ public static class EventScene
         course.maxX = 66f;
         course.defaultQualifyGoal = 30f;
         Obstacle("Hurdle1", course.transform, 14f, 1f);
-        Obstacle("Hurdle2", course.transform, 34f, 1f);
+        Obstacle("Hurdle2", course.transform, 38f, 1f);
         Hitable crate = Art("Crate", course.transform, 24f, 0.5f).gameObject.AddComponent<Hitable>();
         crate.gameObject.AddComponent<BoxCollider>();
         crate.scrap = 3;
         Scenes.Make<ScrapSpawnPoint>("ScrapSpawnPoint", course.transform, new Vector3(24f, 3f, 0f));
-        Art("Finish", course.transform, 56f, 2f);
+        SpawnCourseEmblem emblem = Art("Finish", course.transform, 56f, 4f).gameObject.AddComponent<SpawnCourseEmblem>();
+        emblem.emblemPrefab = Resources.Load<EventEmblem>("EventObjects/EventEmblem");
+        emblem.emblemHolder = emblem.transform;
         return course.gameObject;
     }
 }

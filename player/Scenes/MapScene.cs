@@ -4,7 +4,6 @@
 // the equipment view. Art is blank; championships from ChampionshipDefinitions, equipment from EquipmentDataManager.
 using System;
 using System.Collections.Generic;
-using NorreTo;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -44,7 +43,7 @@ public static class MapScene
         Transform gui = Scenes.Make("Gui", null, GuiOrigin).transform;
 
         // Built before MapController, so their Start (zones list, resting positions) runs before the map's.
-        MapScrolling map = BuildWorldMap(mapCam, gui);
+        MapScrolling map = BuildWorldMap(mapCam);
         ProModeSwitch proSwitch = Scenes.Make<ProModeSwitch>("ProModeSwitch", gui, new Vector3(0f, 4.2f, 0f));
         Click<NorreTo.Button>(proSwitch.gameObject, proSwitch, "OnButton", new Vector3(2f, 1f, 0.2f));
         proSwitch.proIndication = Art("ProIndication", proSwitch.transform).gameObject;
@@ -86,7 +85,7 @@ public static class MapScene
         mc.dailyChallengeButton = BuildDailyChallenge(gui).button.gameObject;
         mc.sponsorshipButton = BuildSponsorship(gui).button.gameObject;
         mc.scrapResults.giftView = BuildGiftView(gui);
-        mc.equipView = BuildEquipmentView(gui, mc.levelManager);
+        mc.equipView = BuildEquipmentView(gui);
 
         ObjectCacher cacher = Scenes.Make<ObjectCacher>("ObjectCacher");
         cacher.cacheBlueprints = new[]
@@ -97,7 +96,7 @@ public static class MapScene
         gui.gameObject.SetLayerOfChildren(UI, true);
     }
 
-    static MapScrolling BuildWorldMap(Camera cam, Transform gui)
+    static MapScrolling BuildWorldMap(Camera cam)
     {
         MapScrolling map = Scenes.Make<MapScrolling>("WorldMap");
         BoxCollider touchArea = map.gameObject.AddComponent<BoxCollider>();
@@ -244,8 +243,6 @@ public static class MapScene
         }
         p.firstTimeScaleAnimator = Scenes.Make<ScaleAnimator>("FirstTimeHint", p.eventIcons[0].transform);
         p.firstTimeScaleAnimator.enabled = false;
-        p.firstTimeScaleAnimator.scaleAmount = 0.1f;
-        p.firstTimeScaleAnimator.speed = 5f;
         p.firstTimeOverlay = Art("FirstTimeOverlay", p.transform, new Vector3(0f, 0f, 0.2f)).gameObject;
         p.firstTimeOverlay.SetActive(false);
         return p;
@@ -310,7 +307,7 @@ public static class MapScene
         g.exitButton = Click<AnimatedButton>(Scenes.Make("GiftClose", g.upperLeftPosition.transform, new Vector3(0f, -0.8f, -0.5f)), g, "CloseButton", new Vector3(1f, 1f, 0.2f));
         g.equipmentAnimator = Scenes.Make("GiftItemAnimator", h).transform;
         g.equipmentHolder = Scenes.Make("GiftItemHolder", g.equipmentAnimator).transform;
-        g.duplicateSign = Text("DuplicateSign", h, new Vector3(0f, 2f, 0f)).gameObject;
+        g.duplicateSign = Art("DuplicateSign", h, new Vector3(0f, 2f, 0f)).gameObject;
         g.duplicateAgainButton = Click<AnimatedButton>(Scenes.Make("DuplicateAgain", h, new Vector3(0f, -3f, -0.5f)), g, "OnDuplicateAgainButton", new Vector3(2f, 1f, 0.2f));
         g.payAgainButton = Click<AnimatedButton>(Scenes.Make("PayAgain", h, new Vector3(0f, -3f, -0.5f)), g, "OnPayAgainButton", new Vector3(2f, 1f, 0.2f));
         g.okButton = Click<AnimatedButton>(Scenes.Make("GiftOk", h, new Vector3(0f, -3f, -0.5f)), g, "CloseButton", new Vector3(2f, 1f, 0.2f));
@@ -322,7 +319,7 @@ public static class MapScene
         return g;
     }
 
-    static EquipmentView BuildEquipmentView(Transform gui, LevelManager lm)
+    static EquipmentView BuildEquipmentView(Transform gui)
     {
         EquipmentView v = Scenes.Make<EquipmentView>("EquipmentView", gui);
         v.equipmentManager = Resources.Load<EquipmentDataManager>("EquipmentDataManager");
@@ -518,9 +515,6 @@ public static class MapScene
         MedalNotification n = Notification<MedalNotification>(name, parent);
         n.medalRenderer = n.iconTransform.GetComponent<Renderer>();
         n.iconTransform.gameObject.AddComponent<MeshFilter>();
-        n.goldMesh = new Mesh { name = "gold" };
-        n.silverMesh = new Mesh { name = "silver" };
-        n.bronzeMesh = new Mesh { name = "bronze" };
         n.goldColor = new Color(1f, 0.85f, 0f);
         n.silverColor = new Color(0.75f, 0.75f, 0.75f);
         n.bronzeColor = new Color(0.8f, 0.5f, 0.2f);

@@ -128,12 +128,13 @@ namespace UnityEngine
             Debug.LogException(e);
         }
 
-        // Sends a message to every enabled MonoBehaviour of the object; true when one had the method.
+        // Sends a message to every MonoBehaviour of the object, disabled ones too, as Unity does for SendMessage and
+        // collision and trigger messages; true when one had the method.
         public static bool SendMessageToAll(GameObject go, string method, object arg)
         {
             bool any = false;
             foreach (Component c in go.ComponentList.ToArray())
-                if (c is MonoBehaviour mb && !mb.destroyed && mb.enabled)
+                if (c is MonoBehaviour mb && !mb.destroyed)
                     any |= SendMessageTo(mb, method, arg);
             return any;
         }
