@@ -49,9 +49,6 @@ public static class EventScene
         gui = Scenes.Make("GUI", null, GuiOrigin).transform;
         gui.gameObject.layer = UiLayer;
         Persistent.BuildServices(guiCamera, main);
-        AudioHub hub = UnityEngine.Object.FindObjectOfType<AudioHub>();
-        hub.soundEffectSlots = hub.soundEffectSlots.Concat(new[] { "handgunShot", "shotgunShot", "machinegunShot" }
-            .Select(id => new SoundEffectSlot { id = id, soundEffect = Persistent.Sound(id) })).ToArray();
 
         // Caches, explosions, particles, time and crowd.
         ObjectCacher cacher = Scenes.Make<ObjectCacher>("ObjectCacher");
@@ -491,6 +488,7 @@ public static class EventScene
 
         ScrapResults scrap = Ui("ScrapResults", gui, 0f, -6f).AddComponent<ScrapResults>();
         controller.scrapResults = scrap;
+        scrap.giftView = MapScene.BuildGiftView(gui);
         scrap.pickedText = Text("ScrapPicked", scrap.transform, -2f, 0f);
         scrap.totalText = Text("ScrapTotal", scrap.transform, 2f, 0f);
         scrap.giftButton = Button("GiftButton", scrap.transform, 6f, 0f, "GIFT", () => EventController.instance.scrapResults.OnGiftButton());

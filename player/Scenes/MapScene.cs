@@ -278,7 +278,7 @@ public static class MapScene
         return s;
     }
 
-    static GiftView BuildGiftView(Transform gui)
+    public static GiftView BuildGiftView(Transform gui)
     {
         GiftView g = Scenes.Make<GiftView>("GiftView", Scenes.Make("GiftLayer", gui, new Vector3(0f, 0f, -4f)).transform);
         g.sceneHolder = Scenes.Make("GiftScene", g.transform);

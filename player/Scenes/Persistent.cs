@@ -18,7 +18,7 @@ public static class Persistent
         "unlockChampionshipFlag", "waterSplashBig", "waterSplashSmall", "weaponLevelUp", "weaponSelected", "windowBreak",
         "bulletHit", "buttonDown", "buttonUp", "lastShot1", "lastShot2", "lastShot3", "physicsImpact",
         "Activate", "CancelPressed", "Enter", "FlagEnter", "Init", "PressDown", "ShootStartFall", "ShootStartWave",
-        "Spring", "Wave"
+        "Spring", "Wave", "handgunShot", "shotgunShot", "machinegunShot"
     };
 
     // The persistent objects: GameController with its event scenes, music, audio, crowd and weapons.
