@@ -1,7 +1,7 @@
 // The event scene set-up that all six event scenes share: persistent objects and services, the run and intro cameras,
 // the athlete, the HUD, weapon choice, results screens, caches and the track, the event controller; then AddRules
-// adds the event's rules object (one method per event), which names its course. Also the prefabs the event code
-// loads: athlete, guns, bullets, leg guns, cached effects, obstacles, track art, crowd and the Hurdles course.
+// adds the event's rules object (one method per event, in Events/<Scene>.cs), which names its course. Also the prefabs the event code
+// loads: athlete, guns, bullets, leg guns, cached effects, obstacles, track art and crowd; each event's courses are in its own file.
 using System;
 using System.IO;
 using System.Linq;
@@ -11,7 +11,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
-public static class EventScene
+public static partial class EventScene
 {
     const int UiLayer = 5, PlayerLayer = 9, RagdollLayer = 10, BulletLayer = 2, TutorialLayer = 12;
     static readonly Vector3 GuiOrigin = new Vector3(0f, 1000f, 0f);
@@ -110,59 +110,6 @@ public static class EventScene
         rules.eventName = name;
         rules.instruction = instruction;
         rules.defaultLevel = scene + "1";
-        return rules;
-    }
-
-    static EventRules HurdlesRules(GameObject holder)
-    {
-        RunningRules rules = Rules<RunningRules>(holder, GameController.EventName.Hurdles, "Hurdles", "Shoot to jump the hurdles");
-        rules.useTimer = true;
-        rules.finishLine = Scenes.Make("FinishLine", holder.transform, new Vector3(56f, 0f, 0f)).transform;
-        return rules;
-    }
-
-    static EventRules HighJumpRules(GameObject holder)
-    {
-        HighJumpRules rules = Rules<HighJumpRules>(holder, GameController.EventName.HighJump, "High Jump", "Shoot over the bar");
-        rules.startPose = EventRules.StartPose.Standing;
-        rules.gate = Scenes.Make("Gate", holder.transform, new Vector3(10f, 0f, 0f)).transform;
-        rules.bar = Scenes.Make("Bar", rules.gate, new Vector3(0f, 2f, 0f)).transform;
-        return rules;
-    }
-
-    static EventRules LongJumpRules(GameObject holder)
-    {
-        TripleJumpRules rules = Rules<TripleJumpRules>(holder, GameController.EventName.LongJump, "Long Jump", "Jump as far as you can");
-        rules.startBoard = Scenes.Make("StartBoard", holder.transform, new Vector3(8f, 0f, 0f)).transform;
-        rules.nextObstacleIndicator = NextObstacle();
-        return rules;
-    }
-
-    static EventRules ShootingRules(GameObject holder)
-    {
-        TrickShootingRules rules = Rules<TrickShootingRules>(holder, GameController.EventName.Shooting, "Trick Shooting", "Shoot the targets");
-        rules.secondaryFocusObject = Scenes.Make("TargetsFocus", holder.transform).transform;
-        rules.appearScoreEffect = UnityEngine.Object.FindObjectOfType<AppearScoreEffect>();
-        rules.tapIndicator = Text("ShootTapIndicator", gui, 0f, -2f, "TAP TO SHOOT").gameObject;
-        rules.tapIndicator.SetActive(false);
-        rules.goldTargetMaterial = Material();
-        return rules;
-    }
-
-    static EventRules BarsRules(GameObject holder)
-    {
-        BarsRules rules = Rules<BarsRules>(holder, GameController.EventName.HorizontalBars, "Horizontal Bars", "Shoot to swing and flip");
-        rules.scoreAnnouncement = UnityEngine.Object.FindObjectOfType<AppearScoreEffect>();
-        return rules;
-    }
-
-    static EventRules DivingRules(GameObject holder)
-    {
-        DivingRules rules = Rules<DivingRules>(holder, GameController.EventName.Diving, "Diving", "Dive into the middle pool");
-        rules.startingPoint = Scenes.Make("StartingPoint", holder.transform, new Vector3(0f, 10f, 0f)).transform;
-        rules.divingTower = Scenes.Make("DivingTower", holder.transform).transform;
-        rules.hangingFlag = Scenes.Make("HangingFlag", rules.divingTower);
-        rules.nextObstacleIndicator = NextObstacle();
         return rules;
     }
 
@@ -640,7 +587,12 @@ public static class EventScene
             return character.gameObject;
         });
         Resources.RegisterPrefab("CourseObjects/Obstacles/FlyingObstacle", () => Obstacle("FlyingObstacle", null, 0f, 0f).gameObject);
-        Resources.RegisterPrefab("Courses/Hurdles/Hurdles1", HurdlesCourse);
+        RegisterHurdlesPrefabs();
+        RegisterHighJumpPrefabs();
+        RegisterLongJumpPrefabs();
+        RegisterShootingPrefabs();
+        RegisterHorizontalBarsPrefabs();
+        RegisterDivingPrefabs();
     }
 
     [Serializable]
@@ -917,21 +869,4 @@ public static class EventScene
         return fail;
     }
 
-    // Hurdles1: a short flat course: two hurdles, a breakable crate with scrap, and the finish arch.
-    static GameObject HurdlesCourse()
-    {
-        Course course = Scenes.Make<Course>("Hurdles1");
-        course.maxX = 66f;
-        course.defaultQualifyGoal = 30f;
-        Obstacle("Hurdle1", course.transform, 14f, 1f);
-        Obstacle("Hurdle2", course.transform, 38f, 1f);
-        Hitable crate = Art("Crate", course.transform, 24f, 0.5f).gameObject.AddComponent<Hitable>();
-        crate.gameObject.AddComponent<BoxCollider>();
-        crate.scrap = 3;
-        Scenes.Make<ScrapSpawnPoint>("ScrapSpawnPoint", course.transform, new Vector3(24f, 3f, 0f));
-        SpawnCourseEmblem emblem = Art("Finish", course.transform, 56f, 4f).gameObject.AddComponent<SpawnCourseEmblem>();
-        emblem.emblemPrefab = Resources.Load<EventEmblem>("EventObjects/EventEmblem");
-        emblem.emblemHolder = emblem.transform;
-        return course.gameObject;
-    }
 }
