@@ -9,8 +9,8 @@ public static class IntroScene
         Camera cam = Scenes.MakeCamera("IntroCamera", true, 5f);
         IntroScreen intro = Scenes.Make<IntroScreen>("IntroScreen");
         intro.mainCamera = cam;
-        intro.dalteRiaSprite = Scenes.Make<SpriteRenderer>("DalteRiaLogo", intro.transform, new Vector3(-3f, 0f, 0f));
-        intro.ixmevikSprite = Scenes.Make<SpriteRenderer>("IxmevikLogo", intro.transform, new Vector3(3f, 0f, 0f));
+        intro.dalteRiaSprite = Scenes.Make<SpriteRenderer>("FirstLogo", intro.transform, new Vector3(-3f, 0f, 0f));
+        intro.ixmevikSprite = Scenes.Make<SpriteRenderer>("SecondLogo", intro.transform, new Vector3(3f, 0f, 0f));
         intro.andText = Scenes.Make<TextMeshPro>("AndText", intro.transform);
         intro.andText.text = "and";
     }

@@ -122,9 +122,10 @@ public static class MenuScene
             logo.bullets[i] = Scenes.Make("MagazineBullet" + i, logo.magGroup.transform, Quaternion.Euler(0f, 0f, -60f * i) * Vector3.up);
         logo.lines = new[] { Scenes.Make<TrailRenderer>("SpeedLine0", logo.transform, new Vector3(-3f, 1f, 0f)), Scenes.Make<TrailRenderer>("SpeedLine1", logo.transform, new Vector3(3f, -1f, 0f)) };
         logo.spinnCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
-        logo.runText = Text("RunText", logo.transform, new Vector3(-5f, 1f, 0f), "RUN").gameObject;
-        logo.gunText = Text("GunText", logo.transform, new Vector3(5f, 1f, 0f), "GUN").gameObject;
-        logo.sportsText = Text("SportsText", logo.transform, new Vector3(0f, -2f, 0f), "SPORTS").gameObject;
+        // The title's words are logo art: blank placeholders.
+        logo.runText = Scenes.Make("RunText", logo.transform, new Vector3(-5f, 1f, 0f));
+        logo.gunText = Scenes.Make("GunText", logo.transform, new Vector3(5f, 1f, 0f));
+        logo.sportsText = Scenes.Make("SportsText", logo.transform, new Vector3(0f, -2f, 0f));
         return logo;
     }
 

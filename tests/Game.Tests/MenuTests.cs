@@ -17,7 +17,7 @@ public class MenuTests
             Assert.Contains("PlayLabel: PLAY", screen);
             Assert.Contains("SettingsButton: SETTINGS", screen);
             Assert.Contains("RateButton: RATE", screen);
-            Assert.Contains("SportsText: SPORTS", screen);
+            Assert.True(MainMenu.instance.animatedTitleLogo.sportsText.activeInHierarchy);
             Assert.DoesNotContain("LeaderboardsButton", screen);
             Assert.False(MainMenu.instance.debugUI.activeSelf);
             Assert.True(MusicManager.instance.sources[2].isPlaying);
