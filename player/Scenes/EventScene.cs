@@ -13,7 +13,7 @@ using UnityEngine.EventSystems;
 
 public static partial class EventScene
 {
-    const int UiLayer = 5, PlayerLayer = 9, RagdollLayer = 10, BulletLayer = 2, TutorialLayer = 12;
+    const int UiLayer = 5, PlayerLayer = 9, RagdollLayer = 10, BulletLayer = 2, TutorialLayer = 12, BackgroundLayer = 11;
     static readonly Vector3 GuiOrigin = new Vector3(0f, 1000f, 0f);
     static Transform gui;
     static Camera guiCamera;
@@ -38,8 +38,22 @@ public static partial class EventScene
         Camera main = Scenes.Make<Camera>("Main Camera", intro.camerasGroup);
         main.tag = "MainCamera";
         main.fieldOfView = 40f;
-        main.cullingMask = ~(1 << UiLayer);
+        main.cullingMask = ~(1 << UiLayer | 1 << BackgroundLayer);
+        main.clearFlags = CameraClearFlags.Depth;
         main.gameObject.AddComponent<Shaker>();
+        // The stadium background: its own camera renders it into a texture shown blurred on a plane at the far end
+        // of the main camera's view, unless the blur setting is off.
+        Camera background = Scenes.Make<Camera>("BackgroundCamera", main.transform);
+        background.fieldOfView = main.fieldOfView;
+        background.depth = -1f;
+        background.cullingMask = 1 << BackgroundLayer;
+        BlurRenderTextureImageEffectNoBlit blur = background.gameObject.AddComponent<BlurRenderTextureImageEffectNoBlit>();
+        blur.camRenderTexture = new RenderTexture(512, 256, 16);
+        blur.bgPlaneRenderer = Art("BlurPlane", main.transform);
+        blur.renderPlane = blur.bgPlaneRenderer.transform;
+        blur.lowMaterial = Material();
+        blur.highMaterial = Material();
+        Scenes.Make<Light>("Directional Light").gameObject.AddComponent<LightGetter>();
 
         guiCamera = Scenes.Make<Camera>("GuiCamera", null, GuiOrigin + new Vector3(0f, 0f, -10f));
         guiCamera.orthographic = true;
@@ -256,6 +270,9 @@ public static partial class EventScene
         NorreTo.Button gun = Button<NorreTo.Button>("GunButton", hud, 10.5f, -5f, "FIRE", null);
         gun.GetComponent<BoxCollider>().size = new Vector3(4f, 3f, 0.2f);
         gun.gameObject.AddComponent<AthleteTouchControls>().button = gun;
+        // On wide iPhones the HUD's left-edge buttons move clear of the notch; the right-edge ones stay.
+        gui.gameObject.AddComponent<IphoneXoffsetHelper>().offsetNodes = new[] { new IphoneXoffsetHelper.OffsetData { offsetTransform = hud, offset = new Vector3(0.6f, 0f, 0f),
+            noOffsetChildTransforms = new[] { buttons.pauseButton.transform, buttons.resetButton.transform, replay.transform, gun.transform } } };
 
         EventPresentation presentation = Ui("EventPresentation", gui).AddComponent<EventPresentation>();
         controller.eventPresentation = presentation;
@@ -722,6 +739,17 @@ public static partial class EventScene
         trails.athleteRigidbody = body;
         trails.speedTrails = new[] { Scenes.Make<TrailRenderer>("SpeedTrail", t, new Vector3(0f, 1f, 0f)) };
         trails.trailsColor = Color.white;
+
+        AthleteStencilShadow shadow = root.AddComponent<AthleteStencilShadow>();
+        shadow.ragdollTransitionScript = ragdoll;
+        shadow.groundLayerMask = LayerMask.GetMask("Ground");
+        shadow.shadowObject = Art("StencilShadow", t).gameObject;
+        AthleteWaterShadows water = root.AddComponent<AthleteWaterShadows>();
+        water.athleteParts = new[] { pelvis.transform, head.transform };
+        water.shadows = new[] { Art("PelvisWaterShadow", t).transform, Art("HeadWaterShadow", t).transform };
+        AnimationSoundEvents soundEvents = root.AddComponent<AnimationSoundEvents>();
+        soundEvents.autoPlaySound = false;
+        root.AddComponent<AthleteSounds>().footstepEvent = soundEvents;
         return athlete;
     }
 

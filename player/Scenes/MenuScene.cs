@@ -15,6 +15,7 @@ public static class MenuScene
         Camera cam = Scenes.MakeCamera("MenuCamera", true, 10f);
         Persistent.Build();
         Persistent.BuildServices(cam);
+        Scenes.Make<SetFrameRate>("SetFrameRate");
 
         MainMenu menu = Scenes.Make<MainMenu>("MainMenu");
         menu.championships = Resources.Load<ChampionshipDefinitions>("ChampionshipDefinitions");

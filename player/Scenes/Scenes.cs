@@ -16,7 +16,10 @@ public static class Scenes
         SceneManager.Register("map", MapScene.Build);
         foreach (string name in EventScenes)
             SceneManager.Register(name, () => EventScene.Build(name));
+        SceneManager.Register("HurdlesBot", BotRace.Build);
+        SceneManager.Register("sandbox", SandboxScene.Build);
         Prefabs.RegisterAll();
+        BotRace.RegisterPrefabs();
     }
 
     // A new object under parent with the given local position.
