@@ -633,6 +633,11 @@ public static partial class EventScene
         BoxCollider box = root.AddComponent<BoxCollider>();
         box.size = new Vector3(0.6f, 1.8f, 0.6f);
         box.center = new Vector3(0f, 0.9f, 0f);
+        // The athlete floats once a pool lets it in (Athlete.EntersWater turns it on).
+        Floating floating = root.AddComponent<Floating>();
+        floating.enabled = false;
+        floating.waterSettings = new Floating.Settings();
+        floating.buoyancyCentreOffset = Vector3.up;
         Animation anim = Anim(root, ("IdleJogg", 0.8f), ("Run_copy", 0.6f), ("CannonEnter", 0.5f), ("StartBlockIdle", 1f), ("StartBlockReady", 0.5f),
             ("StartBlockReadyIdle", 1f), ("StationaryIdle", 1f), ("StationaryReady", 0.5f), ("StationaryReadyIdle", 1f), ("SlowStartIdle", 1f),
             ("SlowStartReady", 0.5f), ("SlowStartReadyIdle", 1f), ("PerfectLanding", 0.8f), ("PerfectLandingSuccess", 1f),

@@ -21,12 +21,6 @@ public static partial class EventScene
         SlomoModule slomo = holder.AddComponent<SlomoModule>();
         slomo.decelerateXOnShoot = true;
         slomo.extraForceWhenShoot = true;
-        // The athlete floats once a pool lets it in.
-        Athlete athlete = Object.FindObjectOfType<Athlete>();
-        Floating floating = athlete.gameObject.AddComponent<Floating>();
-        floating.enabled = false;
-        floating.waterSettings = new Floating.Settings();
-        floating.buoyancyCentreOffset = Vector3.up;
         return rules;
     }
 

@@ -117,7 +117,7 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        bool enabledInternal = true;
+        internal bool enabledInternal = true;
 
         public bool enabled
         {

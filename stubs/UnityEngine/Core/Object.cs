@@ -222,6 +222,8 @@ namespace UnityEngine
                 if (c is Transform)
                     continue;
                 Component copy = go.AddComponentInternal(c.GetType());
+                if (c is Behaviour b)
+                    ((Behaviour)copy).enabledInternal = b.enabledInternal;
                 map[c] = copy;
                 pairs.Add(new KeyValuePair<Object, Object>(c, copy));
             }

@@ -29,7 +29,7 @@ namespace UnityEngine
         bool configured;
         Rigidbody configuredFor;
 
-        // Pulls the two anchors together when their distance leaves [minDistance, maxDistance].
+        // Pulls the two anchors together, at the anchors, when their distance leaves [minDistance, maxDistance].
         internal override void Step(Rigidbody body)
         {
             Vector3 a = transform.TransformPoint(anchor);
@@ -39,7 +39,8 @@ namespace UnityEngine
                 configured = true;
                 configuredFor = connectedBody;
             }
-            Vector3 d = (connectedBody != null ? connectedBody.transform.TransformPoint(connectedAnchor) : connectedAnchor) - a;
+            Vector3 b = connectedBody != null ? connectedBody.transform.TransformPoint(connectedAnchor) : connectedAnchor;
+            Vector3 d = b - a;
             float dist = d.magnitude;
             float stretch = dist > maxDistance ? dist - maxDistance : dist < minDistance ? dist - minDistance : 0f;
             if (stretch == 0f || dist < 1e-6f)
@@ -49,9 +50,9 @@ namespace UnityEngine
             Vector3 vb = connectedBody != null ? connectedBody.velocity : Vector3.zero;
             Vector3 force = n * (spring * stretch + damper * Vector3.Dot(vb - va, n));
             if (body != null)
-                body.AddForce(force);
+                body.AddForceAtPosition(force, a);
             if (connectedBody != null)
-                connectedBody.AddForce(-force);
+                connectedBody.AddForceAtPosition(-force, b);
         }
     }
 
