@@ -1,6 +1,6 @@
-// The "Hurdles" scene's part of the event scene set-up: its rules object (slow motion, finish line) and the prefab of
-// its course: breakable hurdles, a crate, glass and a balloon up in the air, mines, a springboard up into a cannon, a
-// fan, a moving saw, the slow-motion markers, the pro and standard filters and the pro mode's scrap spawn points.
+// The "Hurdles" scene's part of the event scene set-up: its rules object (slow motion, the finish line with its arch)
+// and the prefab of its course: hurdles, a crate, glass and a balloon up in the air, a hanging saw, a springboard up
+// into a cannon, a fan, mines, the slow-motion markers, the pro and standard filters and the pro mode's spawn points.
 using System.Linq;
 using UnityEngine;
 
@@ -12,6 +12,9 @@ public static partial class EventScene
         rules.useTimer = true;
         holder.AddComponent<SlomoModule>();
         rules.finishLine = Scenes.Make("FinishLine", holder.transform, new Vector3(56f, 0f, 0f)).transform;
+        SpawnCourseEmblem emblem = Art("FinishArch", rules.finishLine, 0f, 4f).gameObject.AddComponent<SpawnCourseEmblem>();
+        emblem.emblemPrefab = Resources.Load<EventEmblem>("EventObjects/EventEmblem");
+        emblem.emblemHolder = emblem.transform;
         return rules;
     }
 
@@ -20,15 +23,17 @@ public static partial class EventScene
         Resources.RegisterPrefab("Courses/Hurdles/Hurdles1", HurdlesCourse);
     }
 
-    // Hurdles1, 56 long. Two shots (at x 7 and, in the air, at 18) fly over it all, through the glass and the balloon,
-    // onto a mine that throws the athlete on to the finish. One shot lands before the saw (slow motion saves a shot),
-    // then the springboard throws the athlete into the cannon, which a shot fires. Pro mode adds a homing hurdle.
+    // Hurdles1, 56 long. Two shots (at x 7 and, in the air, at 18) fly high over it all, through the glass and the
+    // balloon (which throws on), past the finish. One shot at 7 lands before the hanging saw, runs under it onto the
+    // springboard that throws the athlete into the cannon, and a shot fires it over the second hurdle. A shot at 11 falls
+    // into the saw unless a shot in the slow motion throws the athlete back. No shot runs into the first hurdle.
     static GameObject HurdlesCourse()
     {
         Course course = Scenes.Make<Course>("Hurdles1");
         course.maxX = 66f;
         course.defaultQualifyGoal = 30f;
         Transform t = course.transform;
+        // The first hurdle stays whole; the second breaks into scrap when shot.
         Obstacle("Hurdle1", t, 14f, 1f);
         HurdlesHurdle("Hurdle2", t, 38f);
         Hitable crate = Art("Crate", t, 24f, 0.5f).gameObject.AddComponent<Hitable>();
@@ -65,14 +70,14 @@ public static partial class EventScene
         balloon.sparksPS = Scenes.Make<ParticleSystem>("BalloonSparks", balloon.transform);
         balloon.colors = new[] { Color.red, Color.yellow, Color.blue };
 
-        // On the ground: a deadly mine past the second hurdle, a mine that throws a landed athlete on to the finish.
+        // Past the second hurdle, on the ground: a fan, a deadly mine and a mine that throws on to the finish.
         HurdlesMine<FailLandMine>("FailLandMine", t, 44f, 0.1f, Vector3.up * 5f);
         HurdlesMine<LandMine>("LandMine", t, 49f, 0.1f, new Vector3(10f, 5f, 0f));
         Fan fan = HurdlesBox<Fan>("Fan", t, 41f, 0f, new Vector3(1.5f, 3f, 1f), true);
         fan.GetComponent<BoxCollider>().center = new Vector3(0f, 1.5f, 0f);
         Art("FanArt", fan.transform);
 
-        // After one shot: the moving, spinning saw the fall heads into, then the springboard up into the cannon.
+        // The hanging saw, moving and spinning, then the springboard up into the cannon.
         SawBlade saw = Scenes.Make<SawBlade>("Saw", t, new Vector3(32f, 5f, 0f));
         saw.gameObject.AddComponent<FailTrigger>();
         SphereCollider blade = saw.gameObject.AddComponent<SphereCollider>();
@@ -119,9 +124,6 @@ public static partial class EventScene
 
         ConfettiTrigger confetti = Scenes.Make<ConfettiTrigger>("Confetti", t, new Vector3(55f, 0f, 0f));
         confetti.confettiPS = new[] { Scenes.Make<ParticleSystem>("FinishConfetti", confetti.transform) };
-        SpawnCourseEmblem emblem = Art("Finish", t, 56f, 4f).gameObject.AddComponent<SpawnCourseEmblem>();
-        emblem.emblemPrefab = Resources.Load<EventEmblem>("EventObjects/EventEmblem");
-        emblem.emblemHolder = emblem.transform;
         return course.gameObject;
     }
 

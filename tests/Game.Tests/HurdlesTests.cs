@@ -1,0 +1,114 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The Hurdles course through the player's Hurdles set-up: the slow-motion save, springboard and cannon; the medal by
+// the time; the goal by the championship's level and the mirrored pro course.
+public class HurdlesTests
+{
+    static Athlete Athlete
+    {
+        get { return EventTests.Athlete; }
+    }
+
+    static bool InCannon
+    {
+        get { return Athlete.groundStatus == Athlete.GroundStatus.Kinematic; }
+    }
+
+    static void Until(PlayerRun run, Func<bool> done)
+    {
+        for (int i = 0; i < 3000 && !done(); i++)
+            run.Do("wait 0.02");
+    }
+
+    static void ShootAt(PlayerRun run, float x)
+    {
+        Until(run, () => Athlete.transform.position.x >= x);
+        run.Do("hold P1Fire2 0.1");
+    }
+
+    static object Saved(string key)
+    {
+        return GamePlayer.SavedValues()[key];
+    }
+
+    // A shot at x 11 clears the first hurdle but the fall heads into the hanging saw: slow motion starts. Left alone
+    // the athlete dies on the saw. A shot in the slow motion ends it and throws the athlete back and down, under the
+    // saw, onto the springboard that throws it into the cannon; a shot fires it over the rest. The time is the result.
+    [Fact]
+    public void SlowMotionSavesTheFallTowardsTheSawAndTheCannonFiresToTheFinish()
+    {
+        using (var run = EventTests.Run("Hurdles"))
+        {
+            run.Do(EventTests.Go);
+            ShootAt(run, 11f);
+            Until(run, () => Time.timeScale < 0.1f);
+            Assert.InRange(Athlete.transform.position.x, 24f, 28f);
+            Until(run, () => EventController.instance.failScreen.gameObject.activeSelf);
+            Assert.Contains("FailText: FAILED", run.Screen);
+
+            run.Do("wait 1; tap FailRetryButton; " + EventTests.Go);
+            ShootAt(run, 11f);
+            Until(run, () => Time.timeScale < 0.1f);
+            run.Do("wait 0.2; hold P1Fire2 0.1; wait 0.6");
+            Assert.Equal(1f, Time.timeScale);
+            Until(run, () => InCannon);
+            Assert.InRange(Athlete.transform.position.x, 36f, 38f);
+            run.Do("wait 0.5; hold P1Fire2 0.1; wait 3");
+            Assert.Contains("ResultStatus: QUALIFIED", run.Screen);
+            Assert.Contains("ResultText: " + Timer.ConvertToReadable(EventController.instance.timer.time), run.Screen);
+            Assert.Equal(3, Saved("_.0"));
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    // Outside championships the goal is the course's 30 s: 5 s under it is gold, up to 2.5 s under it silver, slower
+    // bronze, and slower than the goal still qualifies. One shot at x 7 lands before the springboard, which throws
+    // the athlete into the cannon; waiting there runs the timer on.
+    [Fact]
+    public void MedalByTheTimeWaitedInTheCannon()
+    {
+        using (var run = EventTests.Run("Hurdles"))
+        {
+            foreach (var (shotAt, medal) in new[] { (24.5f, 2), (30f, 1) })
+            {
+                run.Do(EventTests.Go);
+                ShootAt(run, 7f);
+                Until(run, () => InCannon && EventController.instance.timer.time >= shotAt);
+                run.Do("hold P1Fire2 0.1; wait 3");
+                Assert.Contains("ResultStatus: QUALIFIED", run.Screen);
+                Assert.Contains("GoldGoal: 25:00", run.Screen);
+                Assert.Equal(medal, Saved("_.0"));
+                run.Do("tap SuccessRetryButton; wait 1");
+            }
+            Assert.Equal(2, Saved("f"));
+        }
+    }
+
+    // A championship's goal loses a second a level: Tokyo (level 4) asks 27 s. In pro mode the course is mirrored, its
+    // scrap spawn points get flying obstacles, the pro-only homing hurdle stays, the standard-only balloon goes and the
+    // cannon spins.
+    [Fact]
+    public void ChampionshipGoalByLevelAndTheMirroredProCourse()
+    {
+        using (var run = EventTests.Run("map"))
+        {
+            run.Do("wait 0.5");
+            var definitions = Resources.Load<ChampionshipDefinitions>("ChampionshipDefinitions");
+            definitions.SetIds();
+            GameController.instance.proMode = true;
+            GameController.instance.StartDecathlon(definitions.GetAllChampionships()[7]);
+            run.Do("wait 10; tap Splash; wait 1");
+            Assert.Contains("QualificationText: 27:00", run.Screen);
+            Assert.Equal(55f, GameObject.Find("Hurdle1").transform.position.x);
+            Assert.Equal(37f, GameObject.Find("Saw").transform.position.x);
+            Assert.All(UnityEngine.Object.FindObjectsOfType<ScrapSpawnPoint>(), p => Assert.NotNull(p.GetComponentInChildren<FailTrigger>()));
+            Assert.Null(GameObject.Find("Balloon"));
+            Assert.NotNull(GameObject.Find("HomingHurdle"));
+            Assert.NotNull(GameObject.Find("Cannon").GetComponent<RotationAnimator_RunGun>());
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+}
