@@ -170,7 +170,11 @@ public class EventController : SingletonMonoBehaviour<EventController>
         // Equipment mark defaults to 1 when nothing is saved; mark 2 or higher gives the fast ammo
         // meter.
         int equipmentMark = Saving.GetValue<int>("t" + obj.equipmentSaveId, 1);
-        athletes[0].LoadGun(obj.weaponResource, equipmentMark);
+        // Every athlete gets the chosen gun: bots and other players fire it too.
+        foreach (Athlete athlete in athletes)
+        {
+            athlete.LoadGun(obj.weaponResource, equipmentMark);
+        }
         bool fastAmmoMeter = equipmentMark >= 2;
         athletes[0].ammoMeter.Show(true, fastAmmoMeter);
 

@@ -56,10 +56,9 @@ public class SuccessScreen : MonoBehaviour {
             medals += medalLevelDifference;
 
             Saving.data.AddValue("f", medals);
+            // Saved only when it rises, so a worse run keeps the stored medal.
+            Course.SaveMedalForCurrentCourse(earnedLevel);
         }
-
-        // Saves the earned level even when it is below the stored one.
-        Course.SaveMedalForCurrentCourse(earnedLevel);
 
         newBest = SingletonMonoBehaviour<EventController>.instance.GetNewBest(out bestScoreText);
 

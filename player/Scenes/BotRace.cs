@@ -1,7 +1,6 @@
-// The "HurdlesBot" scene: the Hurdles event with four lanes under a PlayerSelector: the player, a RunnerAI bot that
-// loads the gun the player chooses, and two lanes switched off. The bot's lane has its own breakable hurdles (triggers:
-// cues the bot jumps at, a missed one does not stop it), the first just ahead of the start, since the bot shoots only
-// at a Hitable in front of it.
+// The "HurdlesBot" scene: the Hurdles event with four lanes under a PlayerSelector: the player, a RunnerAI bot and two
+// lanes switched off. The bot's lane has its own breakable hurdles (triggers: cues the bot jumps at, a missed one does
+// not stop it), the first just ahead of the start, since the bot shoots only at a Hitable in front of it.
 using UnityEngine;
 
 public static class BotRace
@@ -30,8 +29,6 @@ public static class BotRace
             ai.enabled = false;
             selector.athletes[i] = athlete;
         }
-        Athlete bot = selector.athletes[1];
-        Object.FindObjectOfType<WeaponSelector>().OnSelectedWeapon += weapon => bot.LoadGun(weapon.weaponResource);
 
         Transform lane = Scenes.Make("BotLane", null, new Vector3(0f, 0f, LaneWidth)).transform;
         float finishX = Object.FindObjectOfType<RunningRules>().finishLine.position.x;

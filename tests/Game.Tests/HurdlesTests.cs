@@ -66,13 +66,13 @@ public class HurdlesTests
 
     // Outside championships the goal is the course's 30 s: 5 s under it is gold, up to 2.5 s under it silver, slower
     // bronze, and slower than the goal still qualifies. One shot at x 7 lands before the springboard, which throws
-    // the athlete into the cannon; waiting there runs the timer on.
+    // the athlete into the cannon; waiting there runs the timer on. Silver after gold keeps gold and adds no medal.
     [Fact]
     public void MedalByTheTimeWaitedInTheCannon()
     {
         using (var run = EventTests.Run("Hurdles"))
         {
-            foreach (var (shotAt, medal) in new[] { (24.5f, 2), (30f, 1) })
+            foreach (var (shotAt, factor) in new[] { (20f, 1f), (24.5f, 0.5f) })
             {
                 run.Do(EventTests.Go);
                 ShootAt(run, 7f);
@@ -80,10 +80,11 @@ public class HurdlesTests
                 run.Do("hold P1Fire2 0.1; wait 3");
                 Assert.Contains("ResultStatus: QUALIFIED", run.Screen);
                 Assert.Contains("GoldGoal: 25:00", run.Screen);
-                Assert.Equal(medal, Saved("_.0"));
+                Assert.InRange(EventController.instance.eventRules.GetResultFactor(), factor, factor + 0.49f);
+                Assert.Equal(3, Saved("_.0"));
+                Assert.Equal(3, Saved("f"));
                 run.Do("tap SuccessRetryButton; wait 1");
             }
-            Assert.Equal(2, Saved("f"));
         }
     }
 

@@ -177,12 +177,14 @@ public class MapTests
         }
     }
 
-    // Daily sponsorship: 48 + 3 scrap a level into "b", the next one scheduled ("g", "h") and its time told; no ad.
+    // Daily sponsorship: 48 + 3 scrap a level into "b", the next one saved ("g", "h") and its time told; no ad. With
+    // notifications off ("s") none is scheduled.
     [Fact]
     public void DailySponsorshipPaysTheLevelsScrapAndLocksUntilTomorrow()
     {
-        using (var run = Map(("a", 6), ("b", 10)))
+        using (var run = Map(("a", 6), ("b", 10), ("s", false)))
         {
+            int notifications = Notifications.scheduled.Count;
             run.Do("wait 3; tap SponsorButton; wait 2");
             Assert.Contains("SponsorLevel: Lv. 3", run.Screen);
             Assert.Contains("SponsorScrap: x 54", run.Screen);
@@ -193,6 +195,7 @@ public class MapTests
             Assert.Contains((string)Saved("h"), "LIKE BEEROOK PURRMA");
             Assert.True(DateTime.FromBinary(long.Parse((string)Saved("g"))) > DateTime.Now.AddHours(23));
             Assert.Contains("Message: 下一次赞助:  / 24小时 0分", run.Screen);
+            Assert.Equal(notifications, Notifications.scheduled.Count);
         }
     }
 
