@@ -442,6 +442,7 @@ public static class MapScene
                 props.skinColor = new Color(0.9f, 0.7f, 0.6f);
                 props.headScaleTransform = Art("HeadScale", model.transform).transform;
             }
+            model.gameObject.SetLayerOfChildren(UI, true);
             return model.gameObject;
         });
     }
@@ -478,6 +479,7 @@ public static class MapScene
         item.checkbox.categoryBoxes = Array.ConvertAll(new[] { "HeadBox", "OutfitBox", "StandardBox" }, n => Art(n, item.checkbox.categoryBoxGroup.transform).gameObject);
         item.lockedNotification = Notification<ButtonNotification>("ItemLock", item.transform);
         item.consumableCounter = Text("ItemCount", item.transform, new Vector3(0f, -1f, 0f));
+        item.gameObject.SetLayerOfChildren(UI, true);
         return item.gameObject;
     }
 

@@ -18,7 +18,7 @@ public static class Persistent
         "unlockChampionshipFlag", "waterSplashBig", "waterSplashSmall", "weaponLevelUp", "weaponSelected", "windowBreak",
         "bulletHit", "buttonDown", "buttonUp", "lastShot1", "lastShot2", "lastShot3", "physicsImpact",
         "Activate", "CancelPressed", "Enter", "FlagEnter", "Init", "PressDown", "ShootStartFall", "ShootStartWave",
-        "Spring", "Wave", "handgunShot", "shotgunShot", "machinegunShot"
+        "Spring", "Wave", "handgunShot", "shotgunShot", "machinegunShot", "crowdAww"
     };
 
     // The persistent objects: GameController with its event scenes, music, audio, crowd and weapons.
@@ -27,6 +27,8 @@ public static class Persistent
         GameController game = Scenes.Make<GameController>("GameController");
         GameController.EventName[] names = (GameController.EventName[])Enum.GetValues(typeof(GameController.EventName));
         game.eventScenes = Array.ConvertAll(names, n => new GameController.EventScene { eventName = n, scene = n.ToString() });
+        // As a Unity scene serializes it: an empty championship, never null.
+        game.championship = new Championship { screenName = "", flag = "", events = new GameController.EventInfo[0] };
 
         GameObject music = Scenes.Make("MusicManager");
         MusicClips clips = music.AddComponent<MusicClips>();

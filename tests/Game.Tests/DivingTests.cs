@@ -62,6 +62,19 @@ public class DivingTests
         }
     }
 
+    // From the map, a championship with no medal yet starts with the generic tutorial, which the diving rules skip:
+    // Barcelona's Diving after Rome, one shot after GO dives into the middle pool and saves the medal.
+    [Fact]
+    public void FirstVisitFromTheMapSkipsTheTutorialAndQualifies()
+    {
+        using (var run = EventTests.Run("map", ("a", 1), ("_0.0.0", 1), ("_0.0.1", 1), ("_0.0.2", 1), ("_0.1.0", 1), ("_0.1.1", 1), ("_0.1.2", 1)))
+        {
+            run.Do("wait 3; tap Zone0; wait 2; tap 0.2 Barcelona; wait 1; tap EventIcon2; wait 11; tap Splash; wait 1; tap GoButton; wait 4.5; " + Dive);
+            Assert.Contains("ResultStatus: QUALIFIED", run.Screen);
+            Assert.Equal(3, Saved("_0.2.2"));
+        }
+    }
+
     // The tower stands at the goal: the course's 10 m, +10 m for each level above the first, +12 m in pro mode.
     [Theory]
     [InlineData(3, false, 30f)]

@@ -53,6 +53,19 @@ public class HighJumpTests
         }
     }
 
+    // Played as a scene, outside a championship: the course's 2 m bar, cleared with one shot.
+    [Fact]
+    public void PlayedAsASceneJumpsTheCoursesGoal()
+    {
+        using (var run = EventTests.Run("HighJump"))
+        {
+            run.Do("wait 1; tap GoButton; wait 4.5; " + Shot + "; wait 6");
+            Assert.Contains("ResultText: 2.00 m", run.Screen);
+            Assert.Contains("ResultStatus: QUALIFIED", run.Screen);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
     // Three quick shots bring the athlete down onto the bar: it falls, the fail sound plays, the camera follows the bar
     // and the fail screen waits half a second. Standing on the ground past the bar also fails, at once.
     [Fact]

@@ -226,8 +226,8 @@ public class MapTests
         }
     }
 
-    // Equipment (from the preview): a gun kit raises a gun's level; a tap scrolls to an item, the next equips it and
-    // dresses the preview; a level item is claimed first.
+    // Equipment (from the preview): a gun kit raises a gun's level; a tap scrolls to an item (the player's own tap
+    // too), the next equips it and dresses the preview; a level item is claimed first.
     [Fact]
     public void EquipmentViewLevelsGunsEquipsAndClaims()
     {
@@ -241,6 +241,9 @@ public class MapTests
 
             AthleteAppearance look = EquipmentView.instance.athleteAppearance;
             TapItem("MachineGun");
+            Assert.Contains("ItemName: MACHINE GUN", run.Screen);
+            run.Do("tap EquipmentItem; wait 1");
+            Assert.Contains("ItemName: HANDGUN", run.Screen);
             TapItem("Red");
             TapItem("Red");
             Assert.Equal(2, Saved("e4"));

@@ -10,6 +10,7 @@ public static partial class EventScene
         DivingRules rules = Rules<DivingRules>(holder, GameController.EventName.Diving, "Diving", "Dive into the middle pool");
         rules.startPose = EventRules.StartPose.Standing;
         rules.dailyIsCollectMedalCriteria = true;
+        rules.skipGenericIntroTutorial = true;
         rules.specialGoldCriteria = Resources.Load<GameObject>("EventObjects/DivingGoldCriteria");
         rules.divingGroundPrefab = Resources.Load<Transform>("EventObjects/DivingGround");
         rules.divingTower = Scenes.Make("DivingTower", holder.transform).transform;
