@@ -224,6 +224,8 @@ public class Ammo : MonoBehaviour
         AmmoData currentAmmoData = gunsAmmaData[currentAmmoDataIndex];
         if (currentAmmoData.isLeveledUp != isLeveledUp) {
             currentAmmoData.isLeveledUp = isLeveledUp;
+            StopCoroutine("ShootLerpCoroutine");
+            StopCoroutine("ReloadLerpCoroutine");
             SetupBulletData(ref currentAmmoData);
         }
 

@@ -31,9 +31,9 @@ public class AthletLandDirt : MonoBehaviour {
 				// Starts silent so the ramp below fades in from zero.
 				skidAudio.volume = 0.0f;
 			}
-			// The target volume reaches 1 at an X velocity of about 3.3. Motion toward negative X
+			// The target volume reaches 0.8 at an X velocity of about 3.3. Motion toward negative X
 			// targets silence.
-			skidAudio.volume = Mathf.MoveTowards(skidAudio.volume, Mathf.Clamp01(athlete.body.velocity.x * 0.3f), Time.deltaTime * 2.0f) * 0.8f;
+			skidAudio.volume = Mathf.MoveTowards(skidAudio.volume, Mathf.Clamp01(athlete.body.velocity.x * 0.3f) * 0.8f, Time.deltaTime * 2.0f);
 		} else {
 			if(skidAudio.isPlaying == true) {
 				skidAudio.Stop();

@@ -647,10 +647,10 @@ public class Athlete : MonoBehaviour {
 			body.velocity = v;
 
 			Vector3 p 		= transform.position;
-			// Snaps the body so the center joint sits 0.05 above y = 0: the new root y is the
-			// joint's local height minus its current world offset from the root, so the world
-			// offset is recomputed from the pose rather than assumed equal to the local one.
-			p.y				= 0.05f + centerJoint.localPosition.y - (centerJoint.position.y - transform.position.y);
+			// Snaps the body so the center joint sits 0.05 above y = 0: the new root y is 0.05
+			// minus the joint's current world offset from the root, so the world offset is
+			// recomputed from the pose rather than assumed equal to the local one.
+			p.y				= 0.05f - (centerJoint.position.y - transform.position.y);
 			transform.position = p;
 		}
 	}

@@ -95,8 +95,8 @@ public class Cannon : MonoBehaviour, ICourseObjectComponent
 
             SingletonMonoBehaviour<AudioHub>.instance.Play("cannonBreak");
 
+            CannonShoot(false);
         }
-        CannonShoot(false);
 
     }
 

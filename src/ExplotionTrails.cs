@@ -144,7 +144,7 @@ public class ExplotionTrails : MonoBehaviour {
 			for(int i = 0; i < trails.Length; i++) {
 				//Each trail should shrink with a slight offset
 				float lerpVal = Mathf.Clamp01(t * widthMultiplierRandomizer[i]);
-				trails [i].widthMultiplier = Mathf.Lerp(0.2f, 0f, lerpVal);
+				trails [i].widthMultiplier = Mathf.Lerp(trailWidth, 0f, lerpVal);
 				//This is done so that when shards reach certan point of existance they also fade out with shards
 				trails[i].material.SetFloat("_AlphaFade", 1.0f - lerpVal);
 			}

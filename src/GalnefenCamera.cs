@@ -20,7 +20,7 @@ public class GalnefenCamera : MonoBehaviour {
 	
 	void Start() {
 		defaultCameraZoom = cameraGroup.localPosition.z;
-		defaultCameraRot = cameraGroup.localRotation.y;
+		defaultCameraRot = cameraGroup.localEulerAngles.y;
 	}
 	
 	void LateUpdate() {

@@ -156,9 +156,8 @@ public class Hitable : MonoBehaviour, ICourseObjectComponent
 		{
 			if (collision.collider.tag == "Ground")
 			{
-				// Compares the Euler angles as a vector, so tilts on several axes add up toward
-				// the 30-degree limit.
-				if (Vector3.Angle(transform.eulerAngles, Vector3.zero) > 30f)
+				// Breaks when the object's up axis is tilted more than 30 degrees from world up.
+				if (Vector3.Angle(transform.up, Vector3.up) > 30f)
 				{
 					DelayedDeath(0.3f, false);
 				}

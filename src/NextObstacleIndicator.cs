@@ -194,9 +194,8 @@ public class NextObstacleIndicator : MonoBehaviour {
             i = Camera.main.ScreenToWorldPoint(new Vector3(i.x, i.y, -Camera.main.transform.position.z));            
 
             Vector3 newVec = new Vector3(nextObstacle.position.x, nextObstacle.position.y, 0) - new Vector3(i.x,i.y,0);
-            // Vector3.Angle is unsigned from 0 to 180, so left and right targets give the same
-            // rotation.
-            float rot = Vector3.Angle(newVec, transform.up);
+            // Signed about z, so left and right targets turn the pointer to opposite sides.
+            float rot = Vector3.SignedAngle(transform.up, newVec, Vector3.forward);
             pointer.localRotation = Quaternion.Euler(0, 0, rot);
         }
     }

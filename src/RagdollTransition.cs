@@ -371,6 +371,7 @@ public class RagdollTransition : MonoBehaviour
 	// Generates the ragdoll animation clip
 	void GenerateRagdollAnimationClip()
 	{
+		Destroy(animationClip);
 		animationClip = new AnimationClip();
 
 		animationClip.legacy = true;

@@ -52,9 +52,8 @@ public class SawBlade : MonoBehaviour
         
         if (other.gameObject.layer == LayerMask.NameToLayer("Ragdoll") && other.attachedRigidbody && !other.attachedRigidbody.isKinematic)
         {
-            // Random.Range on ints leaves out the max, so this side push is only -1 or 0, never
-            // +1.
-            Vector3 sideForce = new Vector3(UnityEngine.Random.Range(-1,1), 0f, 0f);
+            // Random.Range on ints leaves out the max, so this side push is -1, 0 or +1.
+            Vector3 sideForce = new Vector3(UnityEngine.Random.Range(-1,2), 0f, 0f);
             float upMag = 3.5f;
             float sideMag = 1f;
 

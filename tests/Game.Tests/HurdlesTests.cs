@@ -88,6 +88,28 @@ public class HurdlesTests
         }
     }
 
+    // The landing from the shot at x 7 skids the athlete towards the springboard: the skid is heard at once, not at a
+    // fraction. In the cannon with an empty gun a shot breaks it and drops the athlete out; a second empty shot within
+    // the cannon's 0.2 s delay breaks nothing more.
+    [Fact]
+    public void LandingSkidIsHeardAndAnEmptyGunBreaksTheCannonOnce()
+    {
+        using (var run = EventTests.Run("Hurdles"))
+        {
+            run.Do(EventTests.Go);
+            ShootAt(run, 7f);
+            Until(run, () => Athlete.groundStatus == Athlete.GroundStatus.LyingDown);
+            run.Do("wait 0.3");
+            Assert.InRange(Athlete.GetComponent<AthletLandDirt>().skidAudio.volume, 0.5f, 0.8f);
+            Until(run, () => InCannon);
+            for (int i = 0; i < 6; i++)
+                Athlete.ammoMeter.Shoot();
+            run.Do("hold P1Fire2 0.05; wait 0.05; hold P1Fire2 0.05; wait 1");
+            Assert.Equal(Athlete.GroundStatus.InAir, Athlete.groundStatus);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
     // A championship's goal loses a second a level: Tokyo (level 4) asks 27 s. In pro mode the course is mirrored, its
     // scrap spawn points get flying obstacles, the pro-only homing hurdle stays, the standard-only balloon goes and the
     // cannon spins.

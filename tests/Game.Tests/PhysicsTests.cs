@@ -27,6 +27,22 @@ public class PhysicsTests
         }
     }
 
+    // An athlete lying on its side a unit below the track is put back with its center joint just above the ground,
+    // not a joint's height higher.
+    [Fact]
+    public void AthleteBelowTheGroundIsPutBackOnIt()
+    {
+        using (var run = EventTests.Run("Hurdles"))
+        {
+            run.Do(EventTests.Go);
+            Athlete athlete = EventTests.Athlete;
+            athlete.transform.rotation = Quaternion.Euler(0f, 0f, 90f);
+            athlete.transform.position += Vector3.down;
+            run.Do("wait 0.02");
+            Assert.InRange(athlete.centerJoint.position.y, 0f, 0.5f);
+        }
+    }
+
     // Running on without jumping, the athlete enters the hurdle's FailTrigger: the event fails, the trigger is removed
     // and the athlete falls apart.
     [Fact]
@@ -59,6 +75,23 @@ public class PhysicsTests
             Assert.Null(GameObject.Find("Crate"));
             run.Do("wait 1.5");
             Assert.Equal(3, EventController.instance.scrapPicked);
+        }
+    }
+
+    // A Hitable that breaks when it hits the ground tilted: the crate dropped at 45 degrees breaks on the track.
+    [Fact]
+    public void TiltedHitableBreaksOnTheGround()
+    {
+        using (var run = EventTests.Run("Hurdles"))
+        {
+            run.Do("wait 0.5");
+            GameObject crate = GameObject.Find("Crate");
+            crate.GetComponent<Hitable>().dieIfHitGroundRotated = true;
+            crate.transform.rotation = Quaternion.Euler(0f, 0f, 45f);
+            crate.transform.position += Vector3.up * 3f;
+            crate.AddComponent<Rigidbody>();
+            run.Do("wait 2");
+            Assert.Null(GameObject.Find("Crate"));
         }
     }
 }

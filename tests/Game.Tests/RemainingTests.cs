@@ -5,7 +5,8 @@ using Xunit;
 // background blur driven by the menu's setting.
 public class RemainingTests
 {
-    // A pushes the runner right up to its top speed with the camera following; W toggles a free ragdoll, E one pinned
+    // A pushes the runner right up to its top speed with the camera following; at rest the camera turns back by the
+    // camera group's own yaw (10 degrees); W toggles a free ragdoll, E one pinned
     // to the body, D goes limp.
     [Fact]
     public void SandboxRunnerRunsAndRagdollsByKeys()
@@ -17,7 +18,9 @@ public class RemainingTests
             RagdollTransition ragdoll = runner.ragdollTransitionScript;
             var track = Object.FindObjectOfType<GalnefenBuildTrack>();
             var cam = Object.FindObjectOfType<GalnefenCamera>();
+            cam.cameraGroup.localRotation = Quaternion.Euler(0f, 10f, 0f);
             run.Do("wait 0.5");
+            Assert.InRange(Mathf.DeltaAngle(0f, cam.transform.eulerAngles.y), -10f, -5f);
             Assert.Equal(50, track.transform.childCount);
             Assert.Equal(102f, track.groundBoxCollider.size.z);
 
