@@ -27,6 +27,8 @@ public class ButtonNotification : MonoBehaviour
 
 		if(setOn)
 		{
+			iconTransform.gameObject.SetActive(true);
+			bgTransform.gameObject.SetActive(true);
 			iconTransform.localScale = Vector3.zero;
 			bgTransform.localScale = Vector3.zero;
 		}

@@ -101,6 +101,8 @@ namespace NorreTo
 			Vector3 lastPosition = transform.localPosition;
 			
 			dragToPoint = base.DragPositionModifier(dragToPoint);
+			if (!useBorders)
+				return dragToPoint;
 
 			// Same local-space round trip as in DraggableBar; each axis is limited against
 			// camera-shrunk borders.

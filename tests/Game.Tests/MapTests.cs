@@ -79,6 +79,35 @@ public class MapTests
         }
     }
 
+    // The map is set up with borders off, so a drag takes it past the camera-relative borders and it stays there.
+    [Fact]
+    public void WorldMapDragGoesPastTheBordersWhenTheyAreOff()
+    {
+        using (var run = Map())
+        {
+            run.Do("wait 6; pinch 0.5; wait 1; drag WorldMap 0 -1350; wait 2");
+            MapScrolling map = MapController.instance.mapScrolling;
+            Assert.False(map.useBorders);
+            Assert.True(map.transform.localPosition.y < -26f + Camera.main.orthographicSize - 5f);
+        }
+    }
+
+    // A hidden lock notification shown with animation is active while it grows, not only once at full size.
+    [Fact]
+    public void LockNotificationShownAnimatedGrowsInView()
+    {
+        using (var run = Map())
+        {
+            run.Do("wait 3");
+            ButtonNotification lockSign = Object.FindObjectsOfType<MapZone>().First(z => z.name == "Zone1").lockNotification;
+            lockSign.SetState(false);
+            lockSign.SetState(true, true);
+            run.Do("wait 0.2");
+            Assert.True(lockSign.iconTransform.gameObject.activeSelf && lockSign.bgTransform.gameObject.activeSelf);
+            Assert.InRange(lockSign.iconTransform.localScale.x, 0.1f, 0.99f);
+        }
+    }
+
     // A championship presents its events and medals; an event icon leads to that event's scene; back with medals,
     // the next championship unlocks with its path.
     [Fact]
