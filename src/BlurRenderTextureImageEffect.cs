@@ -27,11 +27,14 @@ public class BlurRenderTextureImageEffect: MonoBehaviour {
     void OnPostRender()
     {
         cam.targetTexture = null;
+        RenderTexture temp = RenderTexture.GetTemporary(camRenderTexture.width, camRenderTexture.height);
         for (int i = 0; i < blitIterations; i++)
         {
-            // Source and destination are the same texture, blurred blitIterations times.
-            Graphics.Blit(camRenderTexture, camRenderTexture, blitMaterial);
+            // Blurred into a temporary texture and copied back, blitIterations times.
+            Graphics.Blit(camRenderTexture, temp, blitMaterial);
+            Graphics.Blit(temp, camRenderTexture);
         }
+        RenderTexture.ReleaseTemporary(temp);
     }
     void LateUpdate()
     {
