@@ -54,7 +54,7 @@ public class AnimatedButton : NorreTo.Button {
 		float timer = -delay;
 		float startScale = 0f;
 		float scale = startScale;
-		float targetScale = 1f;
+		float targetScale = originalScale;
 		
 		while (timer < duration) {
 			timer += Time.unscaledDeltaTime;
@@ -71,7 +71,7 @@ public class AnimatedButton : NorreTo.Button {
 			trans.localScale = scale * Vector3.one;
 			yield return new WaitForEndOfFrame ();
 		}
-		// The final scale is forced to exactly 1, whatever value originalScale holds.
+		// The final scale is set exactly to originalScale.
 		trans.localScale = targetScale * Vector3.one;
 	}
 

@@ -46,9 +46,11 @@ public class AnimatedButtonNode : NorreTo.Button
 		// Rewinding before hiding keeps the art from showing a stale pose for a frame when it
 		// reappears.
 		buttonAnimationNode.Rewind("Init");
-		ArtGroup.gameObject.SetActive (false);
+		if(ArtGroup != null)
+			ArtGroup.gameObject.SetActive (false);
 		yield return new WaitForSeconds (appearDelay);
-		ArtGroup.gameObject.SetActive (true);
+		if(ArtGroup != null)
+			ArtGroup.gameObject.SetActive (true);
 		buttonAnimationNode.Play("Init");
 	}
 	

@@ -61,8 +61,9 @@ public class AudioHub : SingletonMonoBehaviour<AudioHub>{
 
 	public void Play(string id, Vector3 position3D, float delay = 0, float volumeScale = 1)
 	{
-		// An unknown id reaches Play3D as null.
-		SingletonOverScenes<AudioManager>.instance.Play3D( GetSoundEffect(id), position3D, delay, volumeScale );
+		SoundEffect sound = GetSoundEffect(id);
+		if (sound != null)
+			SingletonOverScenes<AudioManager>.instance.Play3D( sound, position3D, delay, volumeScale );
 	}
 
 	/// <summary>

@@ -139,9 +139,7 @@ public class AudioManager : SingletonOverScenes<AudioManager> {
 
 		else
 		{
-			// The delayed path ignores volumeScale, pitchOffset and oneShot, and calls Play on the
-			// source.
-			StartCoroutine(PlayDelayed(sound, source, delay));
+			StartCoroutine(PlayDelayed(sound, source, delay, oneShot, volumeScale, pitchOffset));
 		}
 	}
 
@@ -151,12 +149,16 @@ public class AudioManager : SingletonOverScenes<AudioManager> {
 		PlayWithSource(sound, source, delay, oneShot:true, volumeScale:volumeScale);
 	}
 
-	IEnumerator PlayDelayed(SoundEffect sound, AudioSource source, float delay) {
+	IEnumerator PlayDelayed(SoundEffect sound, AudioSource source, float delay, bool oneShot, float volumeScale, float pitchOffset) {
 		yield return new WaitForSeconds(delay);
-		source.volume = sound.volume;
-		source.pitch = sound.GetPitch();
-		source.clip = sound.GetClip();
+		source.volume = sound.volume * volumeScale;
+		source.pitch = sound.GetPitch() + pitchOffset;
 		source.priority = sound.prio;
-		source.Play();
+		if (oneShot)
+			source.PlayOneShot(sound.GetClip());
+		else{
+			source.clip = sound.GetClip();
+			source.Play();
+		}
 	}
 }

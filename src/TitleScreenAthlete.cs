@@ -73,7 +73,7 @@ public class TitleScreenAthlete : Athlete
         // deg/s tilt, capped at 30 accumulated, is added on top.
         angle = Mathf.MoveTowards(angle, 0, Mathf.Clamp(angle * 4, 0.0f, 400) * Time.fixedDeltaTime);
 
-        var extraRotation = 15 * Time.fixedDeltaTime;
+        var extraRotation = Mathf.Min(15 * Time.fixedDeltaTime, 30 - extraRotationAccumulated);
         extraRotationAccumulated += extraRotation;
         extraRotationAccumulated = Mathf.Min(extraRotationAccumulated, 30);
 

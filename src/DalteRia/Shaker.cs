@@ -62,6 +62,8 @@ namespace DalteRia
 
         public void StopShake()
         {
+            if (isShaking)
+                transform.localPosition = defaultPos;
             isShaking = false;
             shakeTimer = 0f;
         }
@@ -82,7 +84,7 @@ namespace DalteRia
             float timer = 0f;
             while (timer < duration)
             {
-                timer += Time.deltaTime;
+                timer += Time.unscaledDeltaTime;
                 // Keeps the Update branch active while the curve drives the power.
                 shakeTimer = 1f;
                 shakePower = envelope.Evaluate(timer);
