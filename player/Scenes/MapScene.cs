@@ -107,6 +107,7 @@ public static class MapScene
         map.maxZoom = 12f;
         map.minZoom = 6f;
         map.zoomSpeed = 4f;
+        map.useBorders = true;
         map.minBorder = new Vector2(-36f, -26f);
         map.maxBorder = new Vector2(36f, 24f);
         map.zoneSearchSpeed = 3f;

@@ -79,15 +79,15 @@ public class MapTests
         }
     }
 
-    // The map is set up with borders off, so a drag takes it past the camera-relative borders and it stays there.
+    // With its borders turned off, a drag takes the map past the camera-relative borders and it stays there.
     [Fact]
     public void WorldMapDragGoesPastTheBordersWhenTheyAreOff()
     {
         using (var run = Map())
         {
-            run.Do("wait 6; pinch 0.5; wait 1; drag WorldMap 0 -1350; wait 2");
             MapScrolling map = MapController.instance.mapScrolling;
-            Assert.False(map.useBorders);
+            map.useBorders = false;
+            run.Do("wait 6; pinch 0.5; wait 1; drag WorldMap 0 -1350; wait 2");
             Assert.True(map.transform.localPosition.y < -26f + Camera.main.orthographicSize - 5f);
         }
     }
