@@ -86,6 +86,9 @@ public class Bullet : MonoBehaviour {
 			sphereCollider = GetComponent<SphereCollider>();
 		}
 		sphereCollider.enabled = !isFakeBullet;
+		if (bulletArt != null) {
+			bulletArt.SetActive (true);
+		}
 
 		// A raycast bullet teleports to the hit point, or to the end of the ray, and relies on the
 		// collider overlapping there to report the hit.

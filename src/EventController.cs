@@ -109,7 +109,7 @@ public class EventController : SingletonMonoBehaviour<EventController>
         if (!cameraShake) cameraShake = Camera.main.GetComponentInParent<Shaker>();
         if (!cameraCenter) cameraCenter = Camera.main.transform;
 
-        if (course.maxX > 0)
+        if (course && course.maxX > 0)
         {
             cam.hasMaxX = true;
             cam.maxX = course.maxX;

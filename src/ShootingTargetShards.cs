@@ -6,6 +6,7 @@ public class ShootingTargetShards : MonoBehaviour {
     Rigidbody[] shardsRb;
     Transform[] shardsMeshTransform;
     Vector3[] startPositions;
+    Material[] startMaterials;
 
     void Init()
     {
@@ -15,12 +16,14 @@ public class ShootingTargetShards : MonoBehaviour {
             shardsRb = new Rigidbody[transform.childCount];
             startPositions = new Vector3[shardsRb.Length];
             shardsMeshTransform = new Transform[shardsRb.Length];
+            startMaterials = new Material[shardsRb.Length];
             for (int i = 0; i < shardsRb.Length; i++)
             {
                 shardsRb[i] = transform.GetChild(i).GetComponent<Rigidbody>();
                 startPositions[i] = transform.GetChild(i).localPosition;
                 // Each shard's mesh must be its first child; that child is scaled away.
                 shardsMeshTransform[i] = transform.GetChild(i).GetChild(0).transform;
+                startMaterials[i] = shardsMeshTransform[i].GetComponent<Renderer>().sharedMaterial;
             }
         }
     }
@@ -37,6 +40,7 @@ public class ShootingTargetShards : MonoBehaviour {
             shardsRb[i].transform.localPosition = startPositions[i];
             shardsRb[i].transform.localRotation = Quaternion.identity;
             shardsMeshTransform[i].localScale = Vector3.one;
+            shardsMeshTransform[i].GetComponent<Renderer>().sharedMaterial = startMaterials[i];
         }
     }
 
@@ -49,8 +53,8 @@ public class ShootingTargetShards : MonoBehaviour {
 
         if(is10PointTarget)
         {
-            // Assumes trick-shooting rules; the shared material stays gold for later uses of this
-            // pool.
+            // Assumes trick-shooting rules; ResetObject puts the shards' own material back for
+            // later uses of this pool.
             SetShardsSharedMaterial((EventController.instance.eventRules as TrickShootingRules).goldTargetMaterial);
         }
 

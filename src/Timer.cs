@@ -20,7 +20,7 @@ public class Timer : MonoBehaviour {
     }
 
     void Render() {
-        text.text = "<mspace=" + monospacing + ">" + ConvertToReadable(time) + "</mspace>";
+        text.text = "<mspace=" + monospacing.ToString(System.Globalization.CultureInfo.InvariantCulture) + ">" + ConvertToReadable(time) + "</mspace>";
     }
 
     public static string ConvertToReadable(float seconds) {

@@ -376,7 +376,7 @@ public class TrickShootingRules : EventRules
             }
         }
 
-        if (!waitingForNextTurn && athlete0.gun && athlete0.gun.startShotFired &&
+        if (!waitingForNextTurn && landedTimer <= 0f && athlete0.gun && athlete0.gun.startShotFired &&
             athlete0.onGround && !athlete0.controlsLocked)
         {
             OnSuccessfulLanding(false);

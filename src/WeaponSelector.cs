@@ -231,11 +231,13 @@ public class WeaponSelector : SingletonMonoBehaviour<WeaponSelector>, IGUIWithWe
         {
             if (i == currentWeaponIndex)
             {
+                selectItems[i].Highlight(true);
                 ActivateItem(selectItems[i]);
+                sliderMenu.ClickedOnItem(selectItems[i].transform);
             }
             else
             {
-                selectItems[i].gameObject.SetActive(false);
+                selectItems[i].Highlight(false);
             }
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -140,6 +141,45 @@ public class EventTests
             run.Do("tap Shotgun; wait 1; tap GoButton; wait 0.5");
             Assert.IsType<Shotgun>(Athlete.gun);
             Assert.Equal(2, Saved("n2"));
+        }
+    }
+
+    // The next button moves the choice to the following weapon: the slider scrolls to it, it alone is highlighted, and
+    // every item stays in the list.
+    [Fact]
+    public void NextButtonMovesTheChoiceAlongTheList()
+    {
+        using (var run = Run("Hurdles", ("f", 1)))
+        {
+            run.Do("wait 1");
+            WeaponSelectItem[] items = UnityEngine.Object.FindObjectsOfType<WeaponSelectItem>();
+            WeaponSelector.instance.NextButton();
+            run.Do("wait 1");
+            Assert.Contains("WeaponName: -SHOTGUN-", run.Screen);
+            Assert.All(items, item => Assert.True(item.gameObject.activeInHierarchy));
+            Assert.Equal(new[] { "Shotgun" }, items.Where(item => item.iconHolder.transform.localScale.x > 1.2f).Select(item => item.GetName()));
+            run.Do("tap MachineGun; wait 1");
+            Assert.Contains("WeaponName: -MACHINE GUN-", run.Screen);
+        }
+    }
+
+    // A championship course that is not found leaves the event without a course; the rest of the set-up still runs,
+    // so Go starts the run.
+    [Fact]
+    public void MissingCourseStillSetsUpTheEvent()
+    {
+        using (var run = Run("map"))
+        {
+            run.Do("wait 0.5");
+            var definitions = Resources.Load<ChampionshipDefinitions>("ChampionshipDefinitions");
+            definitions.SetIds();
+            Championship athens = definitions.GetAllChampionships()[0];
+            athens.events[0].course = "NoSuchCourse";
+            GameController.instance.StartDecathlon(athens);
+            EventController.introMode = EventController.IntroMode.None;
+            run.Do("wait 1.5; " + Go);
+            Assert.Null(EventController.instance.course);
+            Assert.True(Athlete.transform.position.x > 1f);
         }
     }
 

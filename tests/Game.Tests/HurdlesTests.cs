@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -32,6 +33,26 @@ public class HurdlesTests
     static object Saved(string key)
     {
         return GamePlayer.SavedValues()[key];
+    }
+
+    // On a system whose culture writes a decimal comma, the timer's monospace tag still reads 0.9.
+    [Fact]
+    public void TimerTagKeepsItsDecimalPointInACommaCulture()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            using (var run = EventTests.Run("Hurdles"))
+            {
+                run.Do(EventTests.Go);
+                Assert.StartsWith("<mspace=0.9>", EventController.instance.timer.text.text);
+            }
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     // A shot at x 11 clears the first hurdle but the fall heads into the hanging saw: slow motion starts. Left alone

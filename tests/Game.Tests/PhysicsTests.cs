@@ -43,6 +43,23 @@ public class PhysicsTests
         }
     }
 
+    // A cached bullet, hidden when it was removed, shows its art again when it is fired once more.
+    [Fact]
+    public void RecycledCachedBulletShowsItsArt()
+    {
+        using (var run = EventTests.Run("Hurdles"))
+        {
+            run.Do("wait 1");
+            Bullet bullet = Object.Instantiate(Resources.Load<Bullet>("Bullets/Bullet"), Vector3.up * 5f, Quaternion.LookRotation(Vector3.right));
+            bullet.Activation(true);
+            run.Do("wait 1");
+            Assert.False(bullet.gameObject.activeSelf);
+            bullet.gameObject.SetActive(true);
+            bullet.Activation(true);
+            Assert.True(bullet.bulletArt.activeSelf);
+        }
+    }
+
     // A raycast bullet jumps to what its ray hits; its trigger then meets the crate, which gets OnBulletHit and breaks
     // into scrap that flies to the athlete.
     [Fact]

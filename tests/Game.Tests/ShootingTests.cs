@@ -96,6 +96,40 @@ public class ShootingTests
         }
     }
 
+    // Fired and standing on the ground with the controls free, the athlete has landed: the round's tally follows. (No
+    // shot in this scene leaves the athlete standing, so the state is set directly.)
+    [Fact]
+    public void StandingOnTheGroundAfterFiringEndsTheRound()
+    {
+        using (var run = EventTests.Run("Shooting"))
+        {
+            run.Do(EventTests.Go);
+            EventTests.Athlete.gun.startShotFired = true;
+            run.Do("wait 1");
+            Assert.True(EventTests.Athlete.onGround);
+            Assert.Contains("RoundScoreText: 0", run.Screen);
+        }
+    }
+
+    // Pooled shards that broke for a gold target take their own material again when they break for an ordinary one.
+    [Fact]
+    public void ReusedShardsOfAGoldTargetAreNotGold()
+    {
+        using (var run = EventTests.Run("Shooting"))
+        {
+            run.Do(EventTests.Go);
+            ShootingTargetShards shards = ObjectCacher.instance.GetObject<ShootingTargetShards>("ShootTargetShards");
+            Material[] own = shards.GetComponentsInChildren<Renderer>(true).Select(r => r.sharedMaterial).ToArray();
+            shards.gameObject.SetActive(true);
+            shards.BrakeObject(Vector3.zero, true);
+            Assert.Same(Rules.goldTargetMaterial, shards.GetComponentInChildren<Renderer>().sharedMaterial);
+            run.Do("wait 3");
+            shards.gameObject.SetActive(true);
+            shards.BrakeObject(Vector3.zero, false);
+            Assert.Equal(own, shards.GetComponentsInChildren<Renderer>().Select(r => r.sharedMaterial));
+        }
+    }
+
     // In a championship each level above 1 raises the goal by 5, up to the maximum 70.
     [Fact]
     public void ChampionshipLevelRaisesTheGoalUpToTheMaximum()
