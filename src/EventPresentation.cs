@@ -132,6 +132,7 @@ public class EventPresentation : MonoBehaviour
 		else if(flashValue != 1f)
 		{
 			flashValue = 1f;
+			qualifyBoxRenderer.material.SetFloat("_AlphaFade", flashValue);
 		}
 	}
 

@@ -14,6 +14,7 @@ public class GlassObject : MonoBehaviour, ICourseObjectComponent
 		// Needs a CollisionCallback in its children, or Start fails at the subscription.
 		CollisionCallback collisioncallback = GetComponentInChildren<CollisionCallback>();
 		collisioncallback.OnTriggerEnterCallback += OnPlayerCollided;
+		glassObjectVisualsScript = GetComponent<GlassObjectVisuals>();
 
 		if (sleepOnAwake)
 		{

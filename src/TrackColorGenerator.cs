@@ -35,6 +35,7 @@ public class TrackColorGenerator : MonoBehaviour {
 
 		TrackColors trackColors = courseVisualsData.trackColors;
 
+		Destroy(texture);
 		// Point filtering keeps every texel a single flat colour, with no blending into the next
 		// one.
 		texture = new Texture2D(4, 4, TextureFormat.ARGB32, false);
