@@ -50,7 +50,7 @@ public class ChampionshipPath : MonoBehaviour
         if(startButton != null && endButton != null)
         {            
             Vector3 startPos = startButton.transform.position + startButton.transform.up * offsetFromButton;
-            Vector3 endPos = endButton.transform.position + startButton.transform.up * offsetFromButton;
+            Vector3 endPos = endButton.transform.position + endButton.transform.up * offsetFromButton;
             lineRenderer.SetPosition(0, startPos);
             lineRenderer.SetPosition(1, endPos);
             // Width follows the orthographic size so the line keeps its screen thickness when

@@ -134,6 +134,7 @@ public class ChampionshipPresentation : MonoBehaviour
                 else
                 {
                     eventIcons[i].SetMedals(0);
+                    eventIcons[i].NotClear();
                 }
                 eventIcons[i].SetAsDailyChallenge();                
             }

@@ -12,6 +12,7 @@ public class DailyChallenge : SingletonMonoBehaviour<DailyChallenge>
     static Championship championship;
     static int seed = 0;
     static bool wasCleared;
+    static int daysAhead;
 
     bool isLocked;
     public SideButton button;
@@ -71,7 +72,8 @@ public class DailyChallenge : SingletonMonoBehaviour<DailyChallenge>
     {
         if(success)
         {
-            TodaysSeed(1);
+            daysAhead++;
+            Init();
         }
     }
 
@@ -99,7 +101,7 @@ public class DailyChallenge : SingletonMonoBehaviour<DailyChallenge>
 
     static Championship GetChampionship()
     {
-        int currentSeed = TodaysSeed();
+        int currentSeed = TodaysSeed(daysAhead);
         // The challenge is rebuilt only when none exists or the date seed has changed.
         if(championship == null || seed == 0 || currentSeed != seed)
         {
@@ -131,7 +133,7 @@ public class DailyChallenge : SingletonMonoBehaviour<DailyChallenge>
             championship = new Championship();
             championship.events = new GameController.EventInfo[eventCount];
             championship.id = seed.ToString();
-            championship.screenName = System.DateTime.Now.ToString("MMMM d");
+            championship.screenName = System.DateTime.Now.AddDays(daysAhead).ToString("MMMM d");
             championship.isDailyChallenge = true;
 
             for(int i = 0; i < eventCount; i++)
@@ -148,9 +150,9 @@ public class DailyChallenge : SingletonMonoBehaviour<DailyChallenge>
 
     static int TodaysSeed(int plusDays = 0)
     {        
-        var tomorrow = System.DateTime.Now.AddDays(1);
+        var tomorrow = System.DateTime.Now.AddDays(1 + plusDays);
         // Date digits join as year, month, day: 2 March of year 2030 gives 2030 × 10000 + 300 + 2
-        // = 20300302. plusDays is not used.
+        // = 20300302.
         int currentSeed = tomorrow.Year * 10000 + tomorrow.Month * 100 + tomorrow.Day;
         return currentSeed;
     }

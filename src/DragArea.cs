@@ -8,8 +8,8 @@ public class DragArea : Draggable {
 	private Vector3 lastDragPosition;
 	
 	/// <summary>
-	/// Moves the target by the finger's world delta. The first call only records the start point,
-	/// so the target does not jump.
+	/// Moves the target by the finger's world delta. The first call of each touch only records the
+	/// start point, so the target does not jump.
 	/// </summary>
 	protected override void Drag(Vector2 toScreenPosition)
 	{
@@ -27,5 +27,17 @@ public class DragArea : Draggable {
 			hasDragged = true;
 		
 		lastDragPosition = touchPoint;
+	}
+
+	public override void FingerUp()
+	{
+		base.FingerUp();
+		hasDragged = false;
+	}
+
+	public override void FingerCancel()
+	{
+		base.FingerCancel();
+		hasDragged = false;
 	}
 }

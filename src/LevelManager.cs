@@ -110,6 +110,8 @@ public class LevelManager : MonoBehaviour {
 
     int currentLevelUp;
 
+    Action medalsAddedCallback;
+
     /// <summary>
     /// Unused in this class.
     /// </summary>
@@ -128,6 +130,7 @@ public class LevelManager : MonoBehaviour {
     public bool Activate(Action onMedalsAdded, ChampionshipButton fromThisChampionship = null)
     {
         hasStarted = true;
+        medalsAddedCallback = onMedalsAdded;
 
        
         medals = Saving.GetValue<int>(SaveIDs.MEDALS, 0);
@@ -160,7 +163,7 @@ public class LevelManager : MonoBehaviour {
         {
             TouchControls.instance.CancelAllTouches(true);
         }
-        StartCoroutine(CountUpRoutine(medals, targetMedalCount, null, fromThisChampionship));
+        StartCoroutine(CountUpRoutine(medals, targetMedalCount, medalsAddedCallback, fromThisChampionship));
         return shouldOpenWindow;
     }
 

@@ -39,12 +39,12 @@ public class MapScrolling : Pinchable
         // Kept so every temporary zoom speed (intro, zoom-out-from-button, zone click) can be
         // restored to the inspector value.
         initialZoomSpeed = zoomSpeed;
+        mapZones = new List<MapZone>(GetComponentsInChildren<MapZone>());
     }
 
     protected override void Start()
     {
         base.Start();
-        mapZones = new List<MapZone>(GetComponentsInChildren<MapZone>());
         foreach (MapZone mz in mapZones)
         {
             mz.OnSelected += ClickedZone;

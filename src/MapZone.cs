@@ -24,8 +24,8 @@ public class MapZone : MonoBehaviour
     public MapZoneData data { get; private set; }
     /// <summary>1st parent group of championship buttons</summary>
     private Transform championshipHolder;
-    private ChampionshipButton[] buttons;
-    private ChampionshipPath[] championshipPaths;
+    private ChampionshipButton[] buttons = new ChampionshipButton[0];
+    private ChampionshipPath[] championshipPaths = new ChampionshipPath[0];
     public Renderer[] zoneCountries;
     public Color zoneCountriesColor;
     public GameObject zoneIcon;
@@ -123,7 +123,7 @@ public class MapZone : MonoBehaviour
             newIcon.transform.localPosition = Vector3.zero;
         }
 
-        // With no data index, buttons stay null and the path loop after this block throws.
+        // With no data index, buttons stay empty and the zone gets no championships.
         if (zoneDataIndex >= 0)
         {
             // We need to know about the plane as we want the locations to follow the worlmap, 
@@ -332,13 +332,14 @@ public class MapZone : MonoBehaviour
         {
             if (activated)
             {
+                LeanTween.cancel(championshipHolder.gameObject);
                 championshipHolder.gameObject.SetActive(activated);
             }
             else
             {
                 // The empty tween is only a timer: the holder is hidden after the buttons' shrink
                 // animation ends.
-                LeanTween.value(0, 1, tweenTime).setOnComplete(() =>
+                LeanTween.value(championshipHolder.gameObject, 0, 1, tweenTime).setOnComplete(() =>
                 {
                     championshipHolder.gameObject.SetActive(false);
                 });
@@ -359,7 +360,7 @@ public class MapZone : MonoBehaviour
                 }
             }
 
-            // With a single championship there are no paths and championshipPaths is null here.
+            // With a single championship there are no paths and championshipPaths is empty here.
             foreach (var champPath in championshipPaths)
             {
                 champPath.AnimateInOut(activated, tweenTime);

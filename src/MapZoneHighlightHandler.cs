@@ -26,6 +26,9 @@ public class MapZoneHighlightHandler : MonoBehaviour
 
     private Color highlightEditorColor;
 
+    private Renderer[] loweringCountries;
+    private Transform loweringChampionshipHolder;
+
     void Start()
     {
         if (!setupDone) Setup();
@@ -72,8 +75,10 @@ public class MapZoneHighlightHandler : MonoBehaviour
         // at half the zone colour's brightness.
         extrudeMaterial.color = zoneColor * extrudeColor;
         // Only one extrude animation may run at a time, otherwise two routines would fight over
-        // the same positions and material colours.
+        // the same positions and material colours; a zone still being lowered is put down at once.
         StopAllCoroutines();
+        if (loweringCountries != null) StartCoroutine(ExtrudeRoutine(loweringCountries, loweringChampionshipHolder, 0f, 1f, false));
+        loweringCountries = null;
         StartCoroutine(ExtrudeRoutine(zoneCountries, championshipHolder, 0.2f, 2f, animate, proMode, delay));
     }
 
@@ -184,6 +189,8 @@ public class MapZoneHighlightHandler : MonoBehaviour
             ShowHideExtrudeObject(zoneCountries[i].transform, false);
         }
         StopAllCoroutines();
+        loweringCountries = zoneCountries;
+        loweringChampionshipHolder = championshipHolder;
         StartCoroutine(ExtrudeRoutine(zoneCountries, championshipHolder, 0f, 1f));
     }
 

@@ -39,13 +39,12 @@ public class ObjectCacher : SingletonMonoBehaviour<ObjectCacher>
         string cacheName = blueprint.alternativeID;
         if (string.IsNullOrEmpty(cacheName))
             cacheName = blueprint.componentToCache.name;
-        // A duplicate name without skipIfExisting only logs; the later Add then throws.
+        // A duplicate name is skipped; without skipIfExisting it is also logged.
         if (_caches.ContainsKey(cacheName))
         {
             if (!skipIfExisting)
                 Debug.LogError("Duplicate object cache name: " + cacheName + ". Consider using an alternative ID.");
-            else
-                return;
+            return;
         }
 
         // Each cache gets its own container under this object to keep the hierarchy grouped.

@@ -3,6 +3,7 @@ using UnityEngine;
 public class SideButton : MonoBehaviour
 {
     private Vector3 initialPos;
+    private Vector3 initialTimerScale;
 
     public GameObject timergroup;
     public TMPro.TextMeshPro timeText;
@@ -13,14 +14,20 @@ public class SideButton : MonoBehaviour
     private void Awake()
     {
         initialPos = transform.localPosition;
+        initialTimerScale = timergroup.transform.localScale;
     }
 
     public void SetLockedStatus(bool locked)
     {
         if (locked)
         {
+            // Stops an unlock still sliding the button in or shrinking the timer; the timer is
+            // shown at its own size again.
+            LeanTween.cancel(gameObject);
+            LeanTween.cancel(timergroup);
             // A locked button sits 5.53 units to the left of its start position.
             transform.localPosition = initialPos + (Vector3.right * -5.53f);
+            timergroup.transform.localScale = initialTimerScale;
             timergroup.SetActive(true);
 
 

@@ -42,7 +42,7 @@ public static class MapScene
         Persistent.BuildServices(guiCam, mapCam);
         Transform gui = Scenes.Make("Gui", null, GuiOrigin).transform;
 
-        // Built before MapController, so their Start (zones list, resting positions) runs before the map's.
+        // Built before MapController, so their Start (resting positions) runs before the map's.
         MapScrolling map = BuildWorldMap(mapCam);
         ProModeSwitch proSwitch = Scenes.Make<ProModeSwitch>("ProModeSwitch", gui, new Vector3(0f, 4.2f, 0f));
         Click<NorreTo.Button>(proSwitch.gameObject, proSwitch, "OnButton", new Vector3(2f, 1f, 0.2f));

@@ -26,7 +26,7 @@ namespace NorreTo
             {
                 // Records the world position the collider centre should stay at while the parent
                 // moves.
-                originalColliderPosition = transform.position - col.center;
+                originalColliderPosition = transform.position + col.center;
             }
             else if(keepColliderPosition)
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -106,6 +107,59 @@ public class MapTests
         }
     }
 
+    // Back from a championship, the map selects its zone even when the map's controller starts before the world map
+    // (Unity gives no order among Start calls; the world map waits one frame here): the other zones step aside.
+    [Fact]
+    public void ReturnFromAChampionshipSelectsItsZoneWhicheverStartsFirst()
+    {
+        using (var run = Map(("a", 1)))
+        {
+            run.Do("wait 3; tap Zone0; wait 2");
+            Tap("0.0 Athens");
+            run.Do("tap EventIcon0; wait 2");
+            GameController.instance.GoToMap();
+            MapScrolling map = null;
+            while (map == null)
+            {
+                Engine.Frame();
+                map = Object.FindObjectOfType<MapScrolling>();
+            }
+            map.enabled = false;
+            Engine.Frame();
+            map.enabled = true;
+            run.Do("wait 3");
+            Assert.Equal("Zone0", map.selectedZone.name);
+            Vector3 zone1 = Object.FindObjectsOfType<MapZone>().First(z => z.name == "Zone1").AppearDisappearGroup.transform.localScale;
+            Assert.Equal(Vector2.zero, new Vector2(zone1.x, zone1.y));
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    // A zone without data gets no championships; a zone with one championship opens and closes. When a zone is left and
+    // another chosen in the same frame, the first one's countries still go down.
+    [Fact]
+    public void ZonesWithoutDataOrWithOneChampionshipOpenAndLowerWhenLeft()
+    {
+        using (var run = Map(("a", 2)))
+        {
+            MapZone[] zones = Object.FindObjectsOfType<MapZone>().OrderBy(z => z.name).ToArray();
+            zones[6].zoneDataIndex = -1;
+            MapZoneData mediterranean = MapController.instance.championshipDefinitions.Zones[0];
+            mediterranean.champLocations = mediterranean.champLocations.Take(1).ToArray();
+            run.Do("wait 3; pinch 0.5; wait 1; drag PlayerMarker -100 0; wait 1; tap Zone0; wait 3");
+            Assert.Equal("Zone0", MapController.instance.mapScrolling.selectedZone.name);
+            Transform country0 = zones[0].zoneCountries[0].transform;
+            Assert.Equal(0.2f, country0.localPosition.y, 3);
+
+            run.Do("key Escape");
+            zones[1].OnSelected(zones[1]);
+            run.Do("wait 3");
+            Assert.Equal(0f, country0.localPosition.y, 3);
+            Assert.Equal(0.2f, zones[1].zoneCountries[0].transform.localPosition.y, 3);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
     // Medals won since the last visit ("f") fly into "a", raise the level and show its reward, which OK grants.
     [Fact]
     public void NewMedalsRaiseTheLevelAndGrantTheReward()
@@ -174,6 +228,20 @@ public class MapTests
             Assert.Contains("Message: TOMORROW'S CHALLENGE AVAILABLE IN:", run.Screen);
             Assert.Matches("DailyTime: [0-9]+:[0-9][0-9]", run.Screen);
             Assert.Equal(notifications + 1, Notifications.scheduled.Count);
+
+            // The reward video (which the ad stand-in never shows) unlocks the next day's challenge.
+            t = t.AddDays(1);
+            var daysAhead = typeof(DailyChallenge).GetField("daysAhead", BindingFlags.NonPublic | BindingFlags.Static);
+            try
+            {
+                typeof(DailyChallenge).GetMethod("OnAdFinished", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(DailyChallenge.instance, new object[] { true });
+                run.Do("wait 3; tap DailyButton; wait 1; tap EventIcon0; wait 2");
+                Assert.Equal((t.Year * 10000 + t.Month * 100 + t.Day).ToString(), GameController.instance.championship.id);
+            }
+            finally
+            {
+                daysAhead?.SetValue(null, 0);
+            }
         }
     }
 
@@ -196,6 +264,42 @@ public class MapTests
             Assert.True(DateTime.FromBinary(long.Parse((string)Saved("g"))) > DateTime.Now.AddHours(23));
             Assert.Contains("Message: 下一次赞助:  / 24小时 0分", run.Screen);
             Assert.Equal(notifications, Notifications.scheduled.Count);
+
+            // Back in the app after the wait, it opens again; collected, its timer shows again at full size.
+            Saving.data.AddValue("g", "0");
+            Engine.Broadcast("OnApplicationPause", false);
+            run.Do("wait 2; tap SponsorButton; wait 2; tap CollectButton; wait 3");
+            SideButton button = Object.FindObjectOfType<DailySponsorship>().button;
+            Assert.True(button.timergroup.activeSelf);
+            Assert.Equal(Vector3.one, button.timergroup.transform.localScale);
+        }
+    }
+
+    // Touch controls: a drag area moves its target by each drag's moves alone; dragged with keepColliderPosition, the
+    // world map's touch area stays where it was.
+    [Fact]
+    public void DragAreaAndMapTouchAreaFollowTheFinger()
+    {
+        using (var run = Map(("a", 1)))
+        {
+            run.Do("wait 7");
+            Transform target = new GameObject("DragTarget").transform;
+            DragArea area = new GameObject("DragPad").AddComponent<DragArea>();
+            area.gameObject.AddComponent<BoxCollider>().size = new Vector3(4f, 4f, 1f);
+            area.transform.position = new Vector3(0f, 0f, -8f);
+            area.moveThis = target;
+            run.Do("drag DragPad 200 0; drag DragPad 200 0");
+            Assert.Equal(2 * 200 * 2 * Camera.main.orthographicSize / Screen.height, target.position.x, 2);
+
+            MapScrolling map = MapController.instance.mapScrolling;
+            BoxCollider touchArea = map.GetComponent<BoxCollider>();
+            map.keepColliderPosition = true;
+            Vector3 start = map.transform.position;
+            Vector3 centre = start + touchArea.center;
+            Object.Destroy(area.gameObject);
+            run.Do("wait 0.1; drag PlayerMarker -100 0; wait 1");
+            Assert.True(Vector3.Distance(start, map.transform.position) > 1f);
+            Assert.True(Vector3.Distance(centre, map.transform.position + touchArea.center) < 0.01f);
         }
     }
 
