@@ -27,7 +27,7 @@ namespace NorreTo
         public override void FingerUp()
         {
             RaycastHit hit;
-            // Uses the last position reported by FingerMoved; without any move it stays at zero.
+            // Uses the last position reported by FingerMoved, which TouchControls also calls at the press.
             if (SingletonMonoBehaviour<TouchControls>.instance.Raycast(lastScreenPosition, out hit) && hit.collider == GetComponent<Collider>())
                 FingerUpOnButton();
             else
