@@ -911,12 +911,12 @@ public class Athlete : MonoBehaviour {
 		}
 	}
 
-	public void SetBodyVisibility(bool hideBody)
+	public void SetBodyVisibility(bool visible)
 	{
 		for(int i = 0; i < bodyVisualObjects.Length; i++)
 		{
-			// The flag is passed through directly, so true makes the objects active.
-			bodyVisualObjects [i].SetActive (hideBody);
+			// True shows the body objects and false hides them, as the cannon does while the athlete is inside.
+			bodyVisualObjects [i].SetActive (visible);
 		} 
 	}
 

@@ -38,8 +38,8 @@ public class MessageBox : SingletonMonoBehaviour<MessageBox>
 
 	void Update()
 	{
-		// Any click closes the box, so ShowMessage called from a click handler may be hidden by
-		// that same click.
+		// A new press closes the box. Messages are shown from finger-up handlers, a frame after the
+		// press, so the tap that opens one does not close it.
 		if (!isHiding && Input.GetMouseButtonDown(0)) {
 			Hide();
 		}
