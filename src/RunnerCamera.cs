@@ -32,13 +32,6 @@ public class RunnerCamera : MonoBehaviour
     bool followSlowMotion;
     float followUntil;
 
-    // Rules code names the base offset either way; both are the same value.
-    public Vector3 offset
-    {
-        get { return cameraOffset; }
-        set { cameraOffset = value; }
-    }
-
     void Awake()
     {
         defaultZoom = cameraGroup.localPosition.z;

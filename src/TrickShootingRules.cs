@@ -56,9 +56,9 @@ public class TrickShootingRules : EventRules
         ssTargetHolders = new List<ShootingTargetHolder>(course.GetComponentsInChildren<ShootingTargetHolder>());
         ssInstancers = new List<ShootingTargetInstancer>(course.GetComponentsInChildren<ShootingTargetInstancer>());        
 
-        Vector3 offsetDefault = SingletonMonoBehaviour<EventController>.instance.cam.offset;
+        Vector3 offsetDefault = SingletonMonoBehaviour<EventController>.instance.cam.cameraOffset;
         offsetDefault.x = 5f;
-        SingletonMonoBehaviour<EventController>.instance.cam.offset = offsetDefault;
+        SingletonMonoBehaviour<EventController>.instance.cam.cameraOffset = offsetDefault;
         SingletonMonoBehaviour<EventController>.instance.cam.secondaryFocusObject = secondaryFocusObject;
 
         // Bounds start at the first target so an empty holder list still yields a valid focus
