@@ -33,17 +33,17 @@ public class IphoneXoffsetHelper : MonoBehaviour {
         for (int i = 0; i < children.Length; i++) {
             children[i] = guiGroup.GetChild(i);
         }
-        GameObject neloffset = new GameObject("iPhineXoffsetGroup");
-        neloffset.transform.parent = guiGroup;
-        neloffset.transform.localPosition = Vector3.zero;
-        neloffset.transform.localRotation = Quaternion.identity;
-        neloffset.transform.localScale = Vector3.one;
+        GameObject offsetGroup = new GameObject("iPhineXoffsetGroup");
+        offsetGroup.transform.parent = guiGroup;
+        offsetGroup.transform.localPosition = Vector3.zero;
+        offsetGroup.transform.localRotation = Quaternion.identity;
+        offsetGroup.transform.localScale = Vector3.one;
         for (int i = 0; i < children.Length; i++) {
-            children[i].parent = neloffset.transform;
+            children[i].parent = offsetGroup.transform;
         }
 
         // The new group takes the offset, so every original child moves together.
-        neloffset.transform.localPosition = data.offset;
+        offsetGroup.transform.localPosition = data.offset;
 
         if(data.noOffsetChildTransforms != null && data.noOffsetChildTransforms.Length > 0) {
             foreach(var trans in data.noOffsetChildTransforms) {
