@@ -68,7 +68,7 @@ public class MapZone : MonoBehaviour
     {
         if (isLocked)
         {
-            // A None condition means the zone never needs unlocking.
+            // A none condition means the zone never needs unlocking.
             if (unlockCondition == LevelManager.Reward.Type.none || SingletonMonoBehaviour<MapController>.instance.levelManager.IsRewardUnlocked(unlockCondition))
             {
                 lockNotification.SetState(false, false);
