@@ -67,7 +67,7 @@ public class MapController : SingletonMonoBehaviour<MapController>
     void Start()
     {
         championshipDefinitions.SetIds();
-        scrapCounter.text = scrap + "/" + 100;
+        scrapCounter.text = scrap + "/" + GiftView.GIFT_COST;
 
         championshipPresentation.gameObject.SetActive(false);
         zones = championshipsHolder.GetComponentsInChildren<MapZone>();
@@ -206,7 +206,7 @@ public class MapController : SingletonMonoBehaviour<MapController>
     void OnBoughtGift(EquipmentData data)
     {
         scrap = Saving.data.GetValue<int>("b", 0);
-        scrapCounter.text = scrap + "/" + 100;
+        scrapCounter.text = scrap + "/" + GiftView.GIFT_COST;
     }
 
     public int GetMedals()
