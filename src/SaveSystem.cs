@@ -94,12 +94,12 @@ public class Saving
     {
         get
         {
-            string extension = "data.sav";
+            string saveFileName = "data.sav";
             string str = string.Empty;
 
             str = Application.persistentDataPath + "/";
 
-            return str + extension;
+            return str + saveFileName;
         }
     }
 
