@@ -335,7 +335,7 @@ namespace UnityEngine
                             push[i] = up < down ? up : -down;
                         }
                     }
-                    push = rb.Freeze(push, 2);
+                    push = rb.Freeze(push, RigidbodyConstraints.FreezePositionX);
                     if (best <= 0f || push == Vector3.zero)
                         continue;
                     Vector3 point = (Vector3.Max(smin, omin) + Vector3.Min(smax, omax)) * 0.5f;
@@ -356,7 +356,7 @@ namespace UnityEngine
                         float tm = tangent.magnitude;
                         Vector3 dv = -n * (vn * (1f + e));
                         dv -= tm <= -vn * staticFriction ? tangent : tangent / tm * (-vn * dynamicFriction);
-                        rb.velocity = rb.Freeze(rb.velocity + dv, 2);
+                        rb.velocity = rb.Freeze(rb.velocity + dv, RigidbodyConstraints.FreezePositionX);
                         impulse = n * (-vn * (1f + e) * rb.mass);
                         if (o.body != null)
                             o.body.sleeping = false;

@@ -163,11 +163,11 @@ namespace UnityEngine
             return new Vector3(Mathf.Max(k * (s.y * s.y + s.z * s.z), least), Mathf.Max(k * (s.x * s.x + s.z * s.z), least), Mathf.Max(k * (s.x * s.x + s.y * s.y), least));
         }
 
-        internal Vector3 Freeze(Vector3 v, int firstBit)
+        internal Vector3 Freeze(Vector3 v, RigidbodyConstraints firstAxis)
         {
             int c = (int)constraints;
             for (int i = 0; i < 3; i++)
-                if ((c & (firstBit << i)) != 0)
+                if ((c & ((int)firstAxis << i)) != 0)
                     v[i] = 0f;
             return v;
         }
@@ -188,8 +188,8 @@ namespace UnityEngine
             if (w.magnitude > maxAngularVelocity)
                 w = w.normalized * maxAngularVelocity;
             ClearForces();
-            linear = v = Freeze(v, 2);
-            angular = w = Freeze(w, 16);
+            linear = v = Freeze(v, RigidbodyConstraints.FreezePositionX);
+            angular = w = Freeze(w, RigidbodyConstraints.FreezeRotationX);
             Vector3 com = worldCenterOfMass + v * dt;
             Vector3 pos = transform.position + v * dt;
             Quaternion rot = transform.rotation;
