@@ -23,7 +23,7 @@ public class InspectorCall : EventTrigger
 
 public static class MapScene
 {
-    const int UI = 5;
+    const int UiLayer = 5;
     static readonly Vector3 GuiOrigin = new Vector3(1000f, 0f, 0f);
     static readonly Vector2[] zonePositions = { new Vector2(0f, 0f), new Vector2(-24f, 6f), new Vector2(0f, 14f), new Vector2(24f, 6f), new Vector2(-18f, -14f), new Vector2(24f, -10f), new Vector2(2f, -16f) };
     static readonly LevelManager.Reward.Type[] zoneUnlocks = { LevelManager.Reward.Type.none, LevelManager.Reward.Type.unlockUsa, LevelManager.Reward.Type.unlockEurope, LevelManager.Reward.Type.unlockAsia, LevelManager.Reward.Type.unlockSouthAmerica, LevelManager.Reward.Type.unlockSoutheast, LevelManager.Reward.Type.unlockAfrica };
@@ -33,11 +33,11 @@ public static class MapScene
     {
         Persistent.Build();
         Camera mapCam = Scenes.MakeCamera("MapCamera", true, 12f);
-        mapCam.cullingMask = ~(1 << UI);
+        mapCam.cullingMask = ~(1 << UiLayer);
         Camera guiCam = Scenes.MakeCamera("GuiCamera", true, 5f);
         guiCam.tag = "Untagged";
         guiCam.transform.position = GuiOrigin + new Vector3(0f, 0f, -10f);
-        guiCam.cullingMask = 1 << UI;
+        guiCam.cullingMask = 1 << UiLayer;
         guiCam.depth = 1f;
         Persistent.BuildServices(guiCam, mapCam);
         Transform gui = Scenes.Make("Gui", null, GuiOrigin).transform;
@@ -93,7 +93,7 @@ public static class MapScene
             new CacheBlueprint { componentToCache = Resources.Load<ScrapHoming>("Map/ScrapHomingMap"), size = 20, alternativeID = "ScrapHomingMap" },
             new CacheBlueprint { componentToCache = Resources.Load<MedalHoming>("Map/MedalHomingMap"), size = 10, alternativeID = "MedalHomingMap" }
         };
-        gui.gameObject.SetLayerOfChildren(UI, true);
+        gui.gameObject.SetLayerOfChildren(UiLayer, true);
     }
 
     static MapScrolling BuildWorldMap(Camera cam)
@@ -443,7 +443,7 @@ public static class MapScene
                 props.skinColor = new Color(0.9f, 0.7f, 0.6f);
                 props.headScaleTransform = Art("HeadScale", model.transform).transform;
             }
-            model.gameObject.SetLayerOfChildren(UI, true);
+            model.gameObject.SetLayerOfChildren(UiLayer, true);
             return model.gameObject;
         });
     }
@@ -480,7 +480,7 @@ public static class MapScene
         item.checkbox.categoryBoxes = Array.ConvertAll(new[] { "HeadBox", "OutfitBox", "StandardBox" }, n => Art(n, item.checkbox.categoryBoxGroup.transform).gameObject);
         item.lockedNotification = Notification<ButtonNotification>("ItemLock", item.transform);
         item.consumableCounter = Text("ItemCount", item.transform, new Vector3(0f, -1f, 0f));
-        item.gameObject.SetLayerOfChildren(UI, true);
+        item.gameObject.SetLayerOfChildren(UiLayer, true);
         return item.gameObject;
     }
 
