@@ -28,10 +28,10 @@ public class RulesTests
         {
             Camera cam = Scenes.MakeCamera("Camera", false, 5f);
             cam.gameObject.AddComponent<RunnerCamera>().cameraGroup = cam.transform;
-            var events = Scenes.Make<EventController>("EventController");
-            events.enabled = false;
-            events.course = Scenes.Make<Course>("Course");
-            events.course.defaultQualifyGoal = goal;
+            var controller = Scenes.Make<EventController>("EventController");
+            controller.enabled = false;
+            controller.course = Scenes.Make<Course>("Course");
+            controller.course.defaultQualifyGoal = goal;
             GameObject body = Scenes.Make("Athlete");
             body.AddComponent<Rigidbody>().isKinematic = true;
             a = body.AddComponent<Athlete>();
