@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The event scenes' shared jobs, through the player's event set-up and the Hurdles course.
+// What the event scenes share, through the player's event set-up and the Hurdles course.
 public class EventTests
 {
     // Weapon chosen, countdown, then Go fires the start shot: the athlete runs towards the first hurdle.
