@@ -1,9 +1,9 @@
 using UnityEngine;
 using Xunit;
 
-// The scenes of the remaining scripts: the ragdoll-running sandbox, the Hurdles race with a bot, and the event
-// background blur driven by the menu's setting.
-public class RemainingTests
+// The ragdoll-running sandbox, the Hurdles race with a bot, and the event background blur driven by the menu's
+// setting.
+public class SandboxBotRaceAndBlurTests
 {
     // A pushes the runner right up to its top speed with the camera following; at rest the camera turns back by the
     // camera group's own yaw (10 degrees); W toggles a free ragdoll, E one pinned
