@@ -251,11 +251,9 @@ namespace UnityEngine
                 {
                     if (!IsSerialized(f, allFields))
                         continue;
-                {
                     object value = CopyValue(f.GetValue(from), f.FieldType, map, allFields, 0);
                     if (value != Skip)
                         f.SetValue(to, value);
-                }
                 }
             }
         }
